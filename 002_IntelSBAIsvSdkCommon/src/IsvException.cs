@@ -1,0 +1,146 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Intel.SBA.IsvSdk.Common
+{
+    /// <summary>
+    /// Each exception keeps the standard four constructors so that it can be serialized across
+    /// process boundaries. All of them derive from InvalidOperationException, so existing catch
+    /// blocks for that type still catch them.
+    /// </summary>
+    public class ServiceIsNotRunningException : InvalidOperationException
+    {
+        public ServiceIsNotRunningException()
+        {
+        }
+
+        public ServiceIsNotRunningException(string ex)
+            : base(ex)
+        {
+        }
+
+        public ServiceIsNotRunningException(string message, Exception exception)
+            : base(message, exception)
+        {
+        }
+
+        protected ServiceIsNotRunningException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+
+    public class ServerTooBusyException : InvalidOperationException
+    {
+        public ServerTooBusyException()
+        {
+        }
+
+        public ServerTooBusyException(string ex)
+            : base(ex)
+        {
+        }
+
+        public ServerTooBusyException(string message, Exception exception)
+            : base(message, exception)
+        {
+        }
+
+        protected ServerTooBusyException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+
+    public class UnconfiguredException : InvalidOperationException
+    {
+        public UnconfiguredException()
+        {
+        }
+
+        public UnconfiguredException(string ex)
+            : base(ex)
+        {
+        }
+
+        public UnconfiguredException(string message, Exception exception)
+            : base(message, exception)
+        {
+        }
+
+        protected UnconfiguredException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+
+    public class AppDoesntExistException : InvalidOperationException
+    {
+        public AppDoesntExistException()
+        {
+        }
+
+        public AppDoesntExistException(string ex)
+            : base(ex)
+        {
+        }
+
+        public AppDoesntExistException(string message, Exception exception)
+            : base(message, exception)
+        {
+        }
+
+        protected AppDoesntExistException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+
+    public class AppAlreadyExistsException : InvalidOperationException
+    {
+        public AppAlreadyExistsException()
+        {
+        }
+
+        public AppAlreadyExistsException(string ex)
+            : base(ex)
+        {
+        }
+
+        public AppAlreadyExistsException(string message, Exception exception)
+            : base(message, exception)
+        {
+        }
+
+        protected AppAlreadyExistsException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>
+    /// This one derives from UnauthorizedAccessException instead, so handlers for access denial
+    /// also catch a user's refusal.
+    /// </summary>
+    public class UserDeclinedException : UnauthorizedAccessException
+    {
+        public UserDeclinedException()
+        {
+        }
+
+        public UserDeclinedException(string ex)
+            : base(ex)
+        {
+        }
+
+        public UserDeclinedException(string message, Exception exception)
+            : base(message, exception)
+        {
+        }
+
+        protected UserDeclinedException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+}
