@@ -250,7 +250,7 @@ namespace Intel.SBA.Common.Unsafe
                 count++;
 
             //special case
-            if (Regex.IsMatch(password, @"[!,@,#,$,%,^,&,*,?,_,~,-,(,)]"))
+            if (Regex.IsMatch(password, @"[!,@,#,$,%,^,&,*,?,_,~,\-,(,)]"))
                 count++;
 
             return (PasswordStrengths) count;
