@@ -13,6 +13,7 @@ namespace Intel.SBA.Common
         Sbt,
         CloverTrail,
         Dev,
-        DevSbt
+        DevSbt,
+        DETACHABLE
     }
 }
