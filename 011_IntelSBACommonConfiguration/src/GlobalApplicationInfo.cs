@@ -30,6 +30,18 @@ namespace Intel.SBA.Common.Configuration
             get { return LocalizedMessages.GetMessage(MessagesId.IntelSba); }
         }
 
+        /// <summary>The product name shown to the user.</summary>
+        public static string ProductName
+        {
+            get { return DefaultIntelProductName; }
+        }
+
+        /// <summary>The product name in logs: never translated.</summary>
+        public static string NonLocalizedProductName
+        {
+            get { return LocalizedMessages.GetUnlocalizedMessage(MessagesId.IntelSba); }
+        }
+
         /// <summary>Installed product versions this wizard can customize (substrings of the version).</summary>
         public static readonly IEnumerable<string> validVersions = new[] { "1.2", "2.0" };
 
