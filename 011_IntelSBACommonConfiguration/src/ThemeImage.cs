@@ -8,7 +8,7 @@ namespace Intel.SBA.Common.Configuration
     /// The images of the settings files: the file keeps the image's name (OriginalString), relative
     /// to the file's folder or absolute; the image is read from it when asked for.
     /// </summary>
-    internal static class ThemeImage
+    public static class ThemeImage
     {
         public static BitmapImage Load(string originalString, string fullFileName)
         {
