@@ -9,9 +9,9 @@ namespace Intel.SBA.Common.UI
     public class ToastCommon
     {
         /// <summary>
-        /// The application user model id of the toasts (the notifier's Start-menu shortcut carries it).
+        /// The application user model id of the toasts (the Start-menu shortcut of the notifications helper carries it).
         /// </summary>
-        public const string APP_ID = "SBA.Notifier";
+        public const string APP_ID = "IntelSBA.Toast";
 
         public enum NotificationType
         {

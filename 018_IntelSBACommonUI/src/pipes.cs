@@ -14,19 +14,19 @@ namespace Intel.SBA.Common.UI
     public static class pipes
     {
         /// <summary>Single-instance mutex of the notifications helper.</summary>
-        public const string TOAST_APPLICATION_IDENIFIER = "SBA_Notifier_SingleInstance";
+        public const string TOAST_APPLICATION_IDENIFIER = "IntelSBA_Toast_SingleInstance";
         /// <summary>Pipe of the notifications helper; its server appends the user's SID.</summary>
-        public const string TOAST_PIPE_NAME = "SBA_NotifierPipe_";
+        public const string TOAST_PIPE_NAME = "IntelSBA_ToastPipe_";
         /// <summary>Asks the notifications helper to exit.</summary>
         public const string EXIT_TOAST = "-exit";
-        public const string CAROUSEL_PROCESS = "SBA_Carousel";
-        public const string CAROUSEL_PIPE_NAME = "SBA_CarouselPipe";
-        public const string DASHBOARD_PROCESS = "SBA_Dashboard";
-        public const string DASHBOARD_PIPE_NAME = "SBA_DashboardPipe";
+        public const string CAROUSEL_PROCESS = "IntelSBA_Carousel";
+        public const string CAROUSEL_PIPE_NAME = "IntelSBA_CarouselPipe";
+        public const string DASHBOARD_PROCESS = "IntelSBA_Dashboard";
+        public const string DASHBOARD_PIPE_NAME = "IntelSBA_DashboardPipe";
         /// <summary>Opens the dashboard's alert screen (pipe message and command-line argument).</summary>
         public const string ALERT_SCREEN = "-alertscreen";
         /// <summary>Mutex held while an alert view is open.</summary>
-        public const string ALERTVIEW_ID = "SBA_AlertView";
+        public const string ALERTVIEW_ID = "IntelSBA_AlertView";
 
         /// <summary>How long a client waits for the server end of a pipe.</summary>
         private const int ConnectTimeoutMs = 2000;
