@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
@@ -20,7 +22,13 @@ namespace Intel.SBA.Common.Configuration
         /// True: Load reads the default file. False: Load reads only the file of the current UI
         /// language.
         /// </summary>
-        public static bool LoadDefault { get; set; }
+        public static bool LoadDefault
+        {
+            get { return _loadDefault; }
+            set { _loadDefault = value; }
+        }
+
+        private static bool _loadDefault = true;
 
         [XmlIgnore]
         public string FullFileName { get; set; }
@@ -137,6 +145,26 @@ namespace Intel.SBA.Common.Configuration
             data.FileLoadStatus = status;
             data.Certificate = certificate;
             return data;
+        }
+
+        /// <summary>
+        /// Loads every file of the data folder whose name starts with <paramref name="namePrefix"/>,
+        /// except those starting with one of <paramref name="excludedPrefixes"/>, in name order, as
+        /// translated into <paramref name="lang"/> (the default files when lang is empty).
+        /// </summary>
+        public static IEnumerable<T> LoadAll(string namePrefix, string lang, params string[] excludedPrefixes)
+        {
+            string folder = GlobalApplicationInfo.ApplicationDataPath;
+            if (!Directory.Exists(folder))
+            {
+                return Enumerable.Empty<T>();
+            }
+            return Directory.GetFiles(folder, namePrefix + "*.xml")
+                .Select(Path.GetFileName)
+                .Where(name => !excludedPrefixes.Any(excluded => name.StartsWith(excluded, StringComparison.OrdinalIgnoreCase)))
+                .OrderBy(name => name, StringComparer.OrdinalIgnoreCase)
+                .Select(name => LoadSpecificLocal(Path.Combine(folder, name), XmlFileSecurity.None, lang))
+                .ToList();
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Intel.SBA.Common.Contracts;
 using Intel.SBA.Utils;
@@ -82,18 +81,8 @@ namespace Intel.SBA.Common.Configuration
         private static IEnumerable<ApplicationModelBase> LoadNonIntelApps(string lang)
         {
             string prefix = LocalizedMessages.GetMessage(NonLocalizedMessagesId.UiApplications);
-            string intelPrefix = prefix + LocalizedMessages.GetMessage(NonLocalizedMessagesId.Product);
-            string orderFile = new UiAllApplicationsData().DefaultFileName;
-            string folder = GlobalApplicationInfo.ApplicationDataPath;
-            if (!Directory.Exists(folder))
-            {
-                return Enumerable.Empty<ApplicationModelBase>();
-            }
-            return Directory.GetFiles(folder, prefix + "*.xml")
-                .Select(Path.GetFileName)
-                .Where(name => !name.StartsWith(intelPrefix, StringComparison.OrdinalIgnoreCase) && !name.Equals(orderFile, StringComparison.OrdinalIgnoreCase))
-                .OrderBy(name => name, StringComparer.OrdinalIgnoreCase)
-                .SelectMany(name => UiApplicationsData.LoadSpecificLocal(Path.Combine(folder, name), XmlFileSecurity.None, lang).Applications)
+            return UiApplicationsData.LoadAll(prefix, lang, prefix + LocalizedMessages.GetMessage(NonLocalizedMessagesId.Product), new UiAllApplicationsData().DefaultFileName)
+                .SelectMany(file => file.Applications)
                 .ToList();
         }
     }
