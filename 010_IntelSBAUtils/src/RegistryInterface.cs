@@ -48,6 +48,12 @@ namespace Intel.SBA.Utils
             get { return @"Software\Microsoft\Windows\CurrentVersion\Uninstall\" + LocalizedMessages.GetUnlocalizedMessage(MessagesId.IntelSba); }
         }
 
+        /// <summary>The product's key, writable; null when the product is not installed.</summary>
+        public static RegistryKey SbaRegistryKeyForWrite
+        {
+            get { return Registry.LocalMachine.OpenSubKey(SbaKeyPath, true); }
+        }
+
         /// <summary>The product's key, read-only; null when the product is not installed.</summary>
         public static RegistryKey SbaRegistryKey
         {

@@ -6,6 +6,11 @@ namespace Intel.SBA.Utils
     [Serializable]
     public class SBAException : Exception
     {
+        public SBAException(MessagesId message)
+            : base(LocalizedMessages.GetMessage(message))
+        {
+        }
+
         public SBAException(string message)
             : base(message)
         {

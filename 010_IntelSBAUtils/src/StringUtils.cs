@@ -12,6 +12,12 @@ namespace Intel.SBA.Utils
             return string.IsNullOrEmpty(text);
         }
 
+        /// <summary>A HECI driver version as "major.minor.hotfix.build".</summary>
+        public static string HeciVersionFromUintsToString(uint major, uint minor, uint hotfix, uint build)
+        {
+            return major + "." + minor + "." + hotfix + "." + build;
+        }
+
         /// <summary>True for null, empty or white space only.</summary>
         public static bool IsTrimmedStringNullOrEmpty(this string text)
         {
