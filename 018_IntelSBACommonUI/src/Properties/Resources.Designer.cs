@@ -51,5 +51,23 @@ namespace Intel.SBA.Common.UI.Properties {
                 return ResourceManager.GetString("ToastGeneralMessage_toastTablet", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The image is too big..
+        /// </summary>
+        public static string Image_size_too_big {
+            get {
+                return ResourceManager.GetString("Image_size_too_big", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to  - powered by SBA.
+        /// </summary>
+        public static string SetupCompleteViewModel_Powered_by_Intel_Small_Business {
+            get {
+                return ResourceManager.GetString("SetupCompleteViewModel_Powered_by_Intel_Small_Business", resourceCulture);
+            }
+        }
     }
 }

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Intel.SBA.Common.Configuration;
+using Intel.SBA.Utils;
+
+namespace Intel.SBA.SoftwareMonitor.Common
+{
+    /// <summary>
+    /// A list of monitored programs kept in one file: SoftwareMonitorDataIntel.xml (the product's
+    /// own) or SoftwareMonitorData….xml (added by an OEM or reseller).
+    /// </summary>
+    public class SoftwareMonitorXmlData : XmlFile<SoftwareMonitorXmlData>
+    {
+        public SoftwareMonitorXmlData()
+        {
+            SoftwareData = new List<SoftwareData>();
+        }
+
+        public List<SoftwareData> SoftwareData { get; set; }
+
+        /// <summary>The start of the names of the software monitor's files.</summary>
+        public static string FilePrefix
+        {
+            get { return LocalizedMessages.GetMessage(NonLocalizedMessagesId.SoftwareMonitorData); }
+        }
+    }
+
+    /// <summary>The order and defaults of the monitored programs (SoftwareMonitorDataOrder.xml).</summary>
+    public class SoftwareMonitorOrderAndDefaultData : XmlFile<SoftwareMonitorOrderAndDefaultData>
+    {
+        protected override string DefaultFileName
+        {
+            get { return SoftwareMonitorXmlData.FilePrefix + "Order.xml"; }
+        }
+    }
+}
