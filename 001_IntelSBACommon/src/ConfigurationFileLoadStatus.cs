@@ -1,12 +1,11 @@
 namespace Intel.SBA.Common
 {
     /// <summary>
-    /// How a configuration file or a signing certificate was found: XmlFile loads give Success,
-    /// certificate checks give Ok.
+    /// How a configuration file or a signing certificate was found (Ok: loaded, signature and
+    /// certificate good).
     /// </summary>
     public enum ConfigurationFileLoadStatus
     {
-        Success,
         Ok,
         FileNotExist,
         FileCorrupted,

@@ -8,6 +8,7 @@ namespace Intel.SBA.Common
         Undefined,
         ConnectedStandby,
         LmsService,
-        SbtFw
+        SbtFw,
+        PowerPackagePerformance
     }
 }

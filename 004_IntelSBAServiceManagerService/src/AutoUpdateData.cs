@@ -29,7 +29,7 @@ namespace Intel.SBA.ServiceManager.Service
             {
                 _autoUpdateData = Load(FileName, XmlFileSecurity.Open);
                 // Any unsuccessful load falls back to defaults, leaving automatic updates enabled.
-                if (_autoUpdateData.FileLoadStatus != ConfigurationFileLoadStatus.Success)
+                if (_autoUpdateData.FileLoadStatus != ConfigurationFileLoadStatus.Ok)
                 {
                     _autoUpdateData = new AutoUpdateData();
                 }

@@ -73,7 +73,7 @@ namespace Intel.SBA.ServiceManager.Service
                 exportImportData.HostName = _serviceCredentials.Credentials.MySbaUser.Name;
                 exportImportData.IsManagerProfile = _serviceCredentials.Credentials.MySbaUser.IsManager;
                 exportImportData.SbaPlatform = PlatformFeatureManager.Instance.MyPlatform.ToString(); 
-                Version v = Assembly.GetExecutingAssembly().GetName().Version;
+                System.Version v = Assembly.GetExecutingAssembly().GetName().Version;
                 exportImportData.BuildVersion = string.Format("{0}.{1}.{2}.{3}",v.Major, v.Minor, v.Build, v.Revision);
                 SbaLogger.Instance.Verbose(string.Format("Export-- SBA Platform={0} Build Version={1}", exportImportData.SbaPlatform, exportImportData.BuildVersion)); 
                 // The stored counter is bumped before the profile is written, so each export
@@ -90,11 +90,11 @@ namespace Intel.SBA.ServiceManager.Service
 
                 profileData = Encryption.Encrypt(servicePassword, dataToEncrypt, CryptoAction.ActionEncrypt);
                 _serviceData.Save();
-                _messages.AddMessageWithProductNameAsTitle(MessagesId.Export, MessagesId.SuccessTitle, SeverityLevel.Informational, SeverityLevel.Informational);
+                _messages.AddMessageWithProductNameAsTitle(MessagesId.Export, MessagesId.SuccessTitle, SeverityLevel.Information, SeverityLevel.Information);
             }
             catch
             {
-                _messages.AddMessageWithProductNameAsTitle(MessagesId.ErrorExport, MessagesId.ErrorTitle, SeverityLevel.Error, SeverityLevel.Informational);
+                _messages.AddMessageWithProductNameAsTitle(MessagesId.ErrorExport, MessagesId.ErrorTitle, SeverityLevel.Error, SeverityLevel.Information);
                 throw;
             }
         }
@@ -110,11 +110,11 @@ namespace Intel.SBA.ServiceManager.Service
                 List<Guid> appsList = StringSerializer.DeserializeObject(AppsIDs, typeof(List<Guid>)) as List<Guid>;
                 ImportProfileMain(encryptionPassword, servicePassword, profileData, appsList, out appsResults);
                 _messages.AddMessageWithProductNameAsTitle(isUserIntegratedWithIec ? MessagesId.SettingSuccessProtection : MessagesId.ImportProfileSuccessfulRestartRequired, MessagesId.SuccessTitle,
-                                                      SeverityLevel.Informational, SeverityLevel.Informational);
+                                                      SeverityLevel.Information, SeverityLevel.Information);
             }
             catch
             {
-                _messages.AddMessageWithProductNameAsTitle(MessagesId.ErrorImport, MessagesId.ErrorTitle, SeverityLevel.Error, SeverityLevel.Informational);
+                _messages.AddMessageWithProductNameAsTitle(MessagesId.ErrorImport, MessagesId.ErrorTitle, SeverityLevel.Error, SeverityLevel.Information);
                 throw;
             }
 
@@ -140,7 +140,7 @@ namespace Intel.SBA.ServiceManager.Service
 
                 //put import success message.
                 _messages.AddMessageWithProductNameAsTitle(isUserIntegratedWithIec ? MessagesId.SettingSuccessProtection : MessagesId.ImportProfileSuccessfulRestartRequired, MessagesId.SuccessTitle,
-                                                      SeverityLevel.Informational, SeverityLevel.Informational);
+                                                      SeverityLevel.Information, SeverityLevel.Information);
                 
                 //put a message for Documents data requires Express Setup. This message will display only in SBA App UI level        
                 _messages.AddMessageWithNoUiAlert(new SbaMessage
@@ -154,7 +154,7 @@ namespace Intel.SBA.ServiceManager.Service
             }
             catch
             {
-                _messages.AddMessageWithProductNameAsTitle(MessagesId.ErrorImport, MessagesId.ErrorTitle, SeverityLevel.Error, SeverityLevel.Informational);
+                _messages.AddMessageWithProductNameAsTitle(MessagesId.ErrorImport, MessagesId.ErrorTitle, SeverityLevel.Error, SeverityLevel.Information);
                 throw;
             }
         }
@@ -456,7 +456,7 @@ namespace Intel.SBA.ServiceManager.Service
             _serviceManager.TryValidateAccess(servicePassword, true, false, true, out cause);
             // Only an incorrect password counts as failure; other access violation causes still
             // pass.
-            return cause != AccessViolationCause.IncorrectPassword;
+            return cause != AccessViolationCause.Password;
         }
 
         private string SignData(string exportImportData)

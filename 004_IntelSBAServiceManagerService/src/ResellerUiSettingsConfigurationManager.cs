@@ -132,7 +132,7 @@ namespace Intel.SBA.ServiceManager.Service
                     try
                     {
                         uiSettingsData = XmlFile<ResellerUiSettingsData>.LoadSpecificLocal(fileName, XmlFileSecurity.VerifySignature, lang);
-                        uiSettingsData.IsSigned = uiSettingsData.FileLoadStatus == ConfigurationFileLoadStatus.Success;
+                        uiSettingsData.IsSigned = uiSettingsData.FileLoadStatus == ConfigurationFileLoadStatus.Ok;
                         uiSettingsData.IsTrusted = isAuditMode ? true : uiSettingsData.IsSigned;
                     }
                     catch (Exception exc)

@@ -1389,7 +1389,7 @@ namespace Intel.SBA.ServiceManager.Service
             }
             foreach (var app in _applications)
             {
-                applicationsStatus.ApplicationsStatus.Add(app.Value.ApplicationId.ToString(), new IsvApplicationNameStatusPair(app.Value.Name, app.Value.SeverityLevel));
+                applicationsStatus.ApplicationsStatus.Add(app.Value.ApplicationId.ToString(), new IsvApplicationNameStatusPair(app.Value.Name, (MessageSeverityLevel)app.Value.SeverityLevel));
             }
             var applicationsStatusXml = StringSerializer.SerializeObject<IsvSdkApplicationsStatus>(applicationsStatus);
             return StringSerializer.GetXmlDocumentWithVersionString(applicationsStatusXml, FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).ProductVersion);

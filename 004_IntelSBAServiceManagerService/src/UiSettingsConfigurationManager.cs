@@ -68,7 +68,7 @@ namespace Intel.SBA.ServiceManager.Service
         /// </summary>
         private void LoadAllUiSettings(Dictionary<string,Intel.SBA.Common.Configuration.UiSettingsData> allUiSettings, bool isAuditMode)
         {
-            var dictionaryToUpdate = new XmlSerializableDictionary<string, string>();
+            var dictionaryToUpdate = new Intel.SBA.Utils.XmlSerializableDictionary<string, string>();
 
             foreach (var item in allUiSettings)
             {
@@ -139,7 +139,7 @@ namespace Intel.SBA.ServiceManager.Service
                     try
                     {
                         item = Intel.SBA.Common.Configuration.UiSettingsData.LoadSpecificLocal(fileName, XmlFileSecurity.Signed, language);
-                        item.IsSigned = item.FileLoadStatus == ConfigurationFileLoadStatus.Success;
+                        item.IsSigned = item.FileLoadStatus == ConfigurationFileLoadStatus.Ok;
                         // Audit mode trusts every file, signed or not.
                         item.IsTrusted = isAuditMode ? true : item.IsSigned;
                     }

@@ -207,7 +207,7 @@ namespace Intel.SBA.ServiceManager.Service
         {
             // Systems older than Windows 8 cannot run the store app, so no markers or protocol are
             // touched there.
-            if (WindowsVersion.Version < SupportedOsVersion.OSVer.RealOS_8)
+            if ((int)WindowsVersion.Version < (int)SupportedOsVersion.OSVer.RealOS_8)
                 return;
 
             // A customized install removes the detection markers instead of setting them.

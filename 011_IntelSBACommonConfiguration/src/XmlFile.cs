@@ -64,7 +64,7 @@ namespace Intel.SBA.Common.Configuration
         public static T Load(out bool failure)
         {
             T data = Load();
-            failure = data.FileLoadStatus != ConfigurationFileLoadStatus.Success;
+            failure = data.FileLoadStatus != ConfigurationFileLoadStatus.Ok;
             return failure ? null : data;
         }
 
@@ -113,13 +113,13 @@ namespace Intel.SBA.Common.Configuration
                 return data;
             }
 
-            var status = ConfigurationFileLoadStatus.Success;
+            var status = ConfigurationFileLoadStatus.Ok;
             X509Certificate2 certificate = null;
             XmlElement signature = FindSignature(document);
             if (security == XmlFileSecurity.Signed || security == XmlFileSecurity.VerifySignature || security == XmlFileSecurity.ProductionMode)
             {
                 status = CheckSignature(document, signature, out certificate);
-                if (status != ConfigurationFileLoadStatus.Success && security == XmlFileSecurity.ProductionMode && !Conditions.IsPreProduction)
+                if (status != ConfigurationFileLoadStatus.Ok && security == XmlFileSecurity.ProductionMode && !Conditions.IsPreProduction)
                 {
                     throw new CryptographicException("The file " + fileName + " is not signed by a valid certificate (" + status + ").");
                 }
@@ -220,7 +220,7 @@ namespace Intel.SBA.Common.Configuration
                 return ConfigurationFileLoadStatus.SignatureNotValid;
             }
             ConfigurationFileLoadStatus trust = CertifiedXml.ValidateCertificate(certificate);
-            return trust == ConfigurationFileLoadStatus.Ok ? ConfigurationFileLoadStatus.Success : trust;
+            return trust;
         }
     }
 }

@@ -1,9 +1,10 @@
 using System;
 using System.ComponentModel.Composition;
+using Intel.SBA.ServiceManager.Common;
 using Intel.SBA.ServiceManager.Common.Contracts;
 using Intel.SBA.Utils;
 
-namespace Intel.SBA.ServiceManager.Common
+namespace Intel.SBA.ServiceManager.Tools
 {
     /// <summary>The service's log, written to the product log (<see cref="SbaLogger"/>).</summary>
     [Export(typeof(ILogger))]

@@ -4,10 +4,11 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using Intel.SBA.Common.Configuration;
 using Intel.SBA.IsvSdk.Common;
+using Intel.SBA.ServiceManager.Common;
 using Intel.SBA.ServiceManager.Common.Contracts;
 using Intel.SBA.Utils;
 
-namespace Intel.SBA.ServiceManager.Common
+namespace Intel.SBA.ServiceManager.Tools
 {
     /// <summary>
     /// Keeps the applications' messages (one per application and event) while the service runs.
@@ -30,7 +31,7 @@ namespace Intel.SBA.ServiceManager.Common
             var sbaMessage = new SbaMessage
             {
                 Timestamp = DateTime.Now,
-                ApplicationId = ServiceManager.ApplicationId,
+                ApplicationId = Common.ServiceManager.ApplicationId,
                 ApplicationName = GlobalApplicationInfo.ProductName,
                 EventId = (int)message,
                 EventTitle = title == MessagesId.NoLocalization ? GlobalApplicationInfo.ProductName : LocalizedMessages.GetMessage(title),

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.ServiceProcess;
-using Intel.SBA.Utils;
 using Microsoft.Win32;
 
 namespace Intel.SBA.ServiceManager.Common
@@ -19,35 +17,6 @@ namespace Intel.SBA.ServiceManager.Common
             {
                 key.SetValue("Start", 2, RegistryValueKind.DWord);
                 key.SetValue("DelayedAutostart", 1, RegistryValueKind.DWord);
-            }
-        }
-    }
-
-    /// <summary>Other Windows services the service needs.</summary>
-    public static class WindowsServiceAPIs
-    {
-        public const string EventLogServiceName = "EventLog";
-        public const string TaskSchedulerServiceName = "Schedule";
-
-        /// <summary>Starts the service and waits up to the given minutes; true when it runs.</summary>
-        public static bool StartService(string serviceName, int timeoutInMinutes)
-        {
-            try
-            {
-                using (var controller = new ServiceController(serviceName))
-                {
-                    if (controller.Status != ServiceControllerStatus.Running)
-                    {
-                        controller.Start();
-                        controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMinutes(timeoutInMinutes));
-                    }
-                    return true;
-                }
-            }
-            catch (Exception e)
-            {
-                SbaLogger.Instance.Warning("Cannot start the service " + serviceName + ": " + e.Message);
-                return false;
             }
         }
     }

@@ -1,7 +1,7 @@
 namespace Intel.SBA.ServiceManager.Common
 {
     /// <summary>
-    /// Severity of a message and of an application's state. The first six keep the values of the
+    /// Severity of a message and of an application's state. They keep the values of the
     /// ISV SDK's MessageSeverityLevel, so the two convert by number.
     /// </summary>
     public enum SeverityLevel
@@ -11,7 +11,6 @@ namespace Intel.SBA.ServiceManager.Common
         Success,
         Error,
         Critical,
-        Ignore,
-        Informational
+        Ignore
     }
 }
