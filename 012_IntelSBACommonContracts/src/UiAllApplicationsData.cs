@@ -36,7 +36,7 @@ namespace Intel.SBA.Common.Configuration
 
         /// <summary>The non-Intel tiles that are not installed with the product (custom and backup applications).</summary>
         [System.Xml.Serialization.XmlIgnore]
-        public List<ApplicationModelBase> CustomApps { get; private set; }
+        public static List<ApplicationModelBase> CustomApps { get; private set; } = new List<ApplicationModelBase>();
 
         public static UiAllApplicationsData LoadOrder()
         {
@@ -44,7 +44,7 @@ namespace Intel.SBA.Common.Configuration
             UiAllApplicationsData data = Load();
             string language = LoadDefaultFile ? null : System.Globalization.CultureInfo.CurrentUICulture.Name;
             data.NonIntelApps = LoadNonIntelApps(language).ToList();
-            data.CustomApps = data.NonIntelApps.Where(app => !app.IsPreBundle).ToList();
+            CustomApps = data.NonIntelApps.Where(app => !app.IsPreBundle).ToList();
             return data;
         }
 

@@ -11,6 +11,11 @@ namespace Intel.SBA.Common.UI
     {
         private readonly bool _throwOnInvalidPropertyName;
 
+        public ViewModelBase()
+            : this(false)
+        {
+        }
+
         /// <param name="throwOnInvalidPropertyName">Throw when a change is raised for a property this object does not have.</param>
         public ViewModelBase(bool throwOnInvalidPropertyName)
         {

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Media;
+using Intel.SBA.Common;
 using Intel.SBA.Common.Configuration;
 using Intel.SBA.Common.UI.Controls;
 using Intel.SBA.UI.ConfigurationWizard.Internal;
@@ -87,7 +88,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.AccentColor {
         {
             get
             {
-                return PlatformFeatureManager.Instance.MyPlatform == Platform.Clovertrail;
+                return PlatformFeatureManager.Instance.MyPlatform == Platform.CloverTrail;
             }
         }
 

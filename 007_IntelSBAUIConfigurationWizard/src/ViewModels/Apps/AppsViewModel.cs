@@ -193,7 +193,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Apps
             }
 
             // On the Clovertrail platform, the energy saver app is never offered.
-            if (PlatformFeatureManager.Instance.MyPlatform != Platform.Clovertrail)
+            if (PlatformFeatureManager.Instance.MyPlatform != Platform.CloverTrail)
             {
                 _taskListInstall.Add(new TaskItemViewModel
                     {
@@ -230,7 +230,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Apps
                 });
 
             // On the Clovertrail platform, the smart connect app is never offered either.
-            if (PlatformFeatureManager.Instance.MyPlatform != Platform.Clovertrail)
+            if (PlatformFeatureManager.Instance.MyPlatform != Platform.CloverTrail)
             {
                 _taskListDisplay.Add(new TaskItemViewModel
                     {

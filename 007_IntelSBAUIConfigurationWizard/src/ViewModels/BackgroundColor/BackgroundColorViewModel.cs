@@ -1,3 +1,4 @@
+using Intel.SBA.Common;
 using Intel.SBA.Common.Configuration;
 using Intel.SBA.Common.UI;
 using Intel.SBA.UI.ConfigurationWizard.Internal;
@@ -42,7 +43,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.BackgroundColor
 
         public bool IsClovertrail
         {
-            get { return PlatformFeatureManager.Instance.MyPlatform == Platform.Clovertrail; }
+            get { return PlatformFeatureManager.Instance.MyPlatform == Platform.CloverTrail; }
         }
 
         public bool IsNotClovertrail

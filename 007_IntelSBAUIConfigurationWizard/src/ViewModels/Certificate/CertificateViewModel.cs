@@ -1,8 +1,6 @@
 using Intel.SBA.Common;
 using Intel.SBA.Common.UI;
 using Intel.SBA.UI.ConfigurationWizard.Internal;
-using Intel.SBA.UI.ConfigurationWizard.Models.ViewModels;
-using Intel.SBA.UI.ConfigurationWizard.ViewModels.IntelApplications;
 using Intel.SBA.UI.ConfigurationWizard.ViewModels.Shell;
 using Intel.SBA.UI.ConfigurationWizard.Views.Certificate;
 using Intel.SBA.Utils;
@@ -15,7 +13,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows.Input;
 using Intel.SBA.Common.UI.Controls;
 using Intel.SBA.UI.ConfigurationWizard.Properties;
-using Intel.SBA.UI.ConfigurationWizard.ViewModels.ModuleSelection;
 
 namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Certificate
 {
@@ -462,8 +459,8 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Certificate
                     // Only the first three characters are parsed, so "1.10" is read as "1.1" and
                     // counts as old. A string shorter than three characters throws and also counts
                     // as old.
-                    var v = new Version(version.Substring(0, 3));
-                    return v <= new Version("1.1");
+                    var v = new System.Version(version.Substring(0, 3));
+                    return v <= new System.Version("1.1");
                 }
             }
             catch

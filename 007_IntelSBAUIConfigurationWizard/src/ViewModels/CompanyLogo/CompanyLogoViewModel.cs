@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Intel.SBA.Common.UI;
 using Intel.SBA.Common.UI.Controls;
 using Intel.SBA.UI.ConfigurationWizard.Internal;
-using Intel.SBA.UI.ConfigurationWizard.Models;
 using Intel.SBA.UI.ConfigurationWizard.Properties;
 using Intel.SBA.Utils;
 using System.Windows.Media.Imaging;

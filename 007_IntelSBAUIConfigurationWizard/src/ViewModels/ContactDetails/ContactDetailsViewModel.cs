@@ -233,7 +233,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.ContactDetails
                 {
                     // The snapshot takes the current field values as they are. Company name, phone
                     // and mailing address are not trimmed here.
-                    var contactDetails = new ContactDetails
+                    var contactDetails = new Common.Configuration.ContactDetails
                                                {
                                                    CompanyName = CompanyName,
                                                    SupportPhoneNumber = SupportPhoneNumber,

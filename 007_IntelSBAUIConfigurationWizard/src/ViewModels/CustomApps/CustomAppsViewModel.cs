@@ -18,7 +18,6 @@ using Intel.SBA.UI.ConfigurationWizard.Internal;
 using Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete;
 using Intel.SBA.Common.UI.Properties;
 using Intel.SBA.UI.ConfigurationWizard.Properties;
-using Intel.SBA.SoftwareMonitor.UI.Models;
 using System.Windows.Media.Imaging;
 
 

@@ -381,7 +381,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
                 {
                     fields.Add(Resources_Wizard.BackupRestoreView_TEXT_FOR_LINK);
                 }
-                if (!StringUtils.IsTrimmedStringNullOrEmpty(app.DescriptionLinkUri))
+                if (!StringUtils.IsTrimmedStringNullOrEmpty(app.DescriptionLinkUri?.ToString()))
                 {
                     fields.Add(Resources_Wizard.LocalizationDetailsViewModel_UpdateCustomAppsStringsToLocalize_Link_to_web_page);
                 }
@@ -482,7 +482,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
         private string LoadLocalizedContactDetails(Utils.FieldType fieldType, Language lang)
         {
             string fieldData = string.Empty;
-            ContactDetails details = null;
+            Common.Configuration.ContactDetails details = null;
             // Try to get the localized details, if this is a reseller
             if (ResellerUiSettingsData.ContactDetails != null && !StringUtils.IsTrimmedStringNullOrEmpty(ResellerUiSettingsData.ContactDetails.CompanyName))
             {
@@ -695,7 +695,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
             AddIfNotExist(productNameString, FeautreType.ProductName, fields, Guid.Empty); 
         }
 
-        private void UpdateContactDetailsStringsToLocalize(ContactDetails details)
+        private void UpdateContactDetailsStringsToLocalize(Common.Configuration.ContactDetails details)
         {
             string contactDetailsString = LocalizationSupplementViewModel.GetTypeDisplayName(FeautreType.ContactDetails);
             List<string> fields = new List<string>
@@ -816,7 +816,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
                             // need to check only translated language - not an original
                             if (lang.ShortCodeName != CultureInfo.CurrentUICulture.Name)
                             {
-                                ContactDetails details = null;
+                                Common.Configuration.ContactDetails details = null;
 
                                 if (supplement.Type == FeautreType.ContactDetails)
                                 {
@@ -903,10 +903,8 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
                                                         }
                                                     case Utils.FieldType.CustomAppDescriptionLink:
                                                         {
-                                                            // FieldData is a string and DescriptionLinkUri is
-                                                            // not, so this comparison never returns true and any
-                                                            // link field sets the requirement.
-                                                            if (!lang.FieldData.Equals(app.DescriptionLinkUri))
+                                                            // The link is compared as text, like the other fields.
+                                                            if (!lang.FieldData.Equals(app.DescriptionLinkUri?.ToString()))
                                                             {
                                                                 LocalizationRequireCert = true;
                                                             }

@@ -20,6 +20,6 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
         /// <summary>
         /// Contact details
         /// </summary>
-        public static ContactDetails ContactDetails { get; set; }
+        public static Common.Configuration.ContactDetails ContactDetails { get; set; }
     }
 }

@@ -145,7 +145,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.OrderingApps
                         }
 
                         // Wireless display and energy saver are left out on Clovertrail.
-                        if (PlatformFeatureManager.Instance.MyPlatform == Platform.Clovertrail &&
+                        if (PlatformFeatureManager.Instance.MyPlatform == Platform.CloverTrail &&
                             (currentApp.Guid == GlobalApplicationInfo.WirelessDisplayGuid || currentApp.Guid == GlobalApplicationInfo.EnergySaverGuid))
                         {
                             continue;
@@ -172,7 +172,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.OrderingApps
                 // order, under the same rules.
                 foreach (var app in UiAllApplicationsData.AllApplications.Where(app => app != null))
                 {
-                    if (PlatformFeatureManager.Instance.MyPlatform == Platform.Clovertrail &&
+                    if (PlatformFeatureManager.Instance.MyPlatform == Platform.CloverTrail &&
                         (app.Guid == GlobalApplicationInfo.WirelessDisplayGuid || app.Guid == GlobalApplicationInfo.EnergySaverGuid))
                     {
                         continue;
@@ -249,7 +249,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.OrderingApps
         {
             get
             {
-                return PlatformFeatureManager.Instance.MyPlatform == Platform.Clovertrail;
+                return PlatformFeatureManager.Instance.MyPlatform == Platform.CloverTrail;
             }
         }
 

@@ -13,7 +13,7 @@ using System.Reflection;
 using System.Windows;
 using System.Xml.Serialization;
 
-using ServiceManager.Common;
+using Intel.SBA.ServiceManager.Common;
 
 
 namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
@@ -31,7 +31,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 			Lang = lang;
 			TmpUiSettingsData = new UiSettingsData()
 			{
-				ContactDetails = new ContactDetails(xml.ContactDetails),
+				ContactDetails = new Common.Configuration.ContactDetails(xml.ContactDetails),
 				AccentColor = xml.AccentColor,
 				BackgroundColor = xml.BackgroundColor,
 				AppUpStoreDisplayed = xml.AppUpStoreDisplayed,
@@ -62,7 +62,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 			Lang = l;
 			TmpResellerUiSettingsData = new ResellerUiSettingsData()
 			{
-				ContactDetails = new ContactDetails(xml.ContactDetails),
+				ContactDetails = new Common.Configuration.ContactDetails(xml.ContactDetails),
 				AppUpStoreDisplayed = xml.AppUpStoreDisplayed,
 				Certificate = xml.Certificate,
 				FileLoadStatus = xml.FileLoadStatus,

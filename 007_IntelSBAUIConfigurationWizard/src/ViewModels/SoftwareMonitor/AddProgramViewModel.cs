@@ -1,7 +1,6 @@
 using Intel.SBA.Common.UI;
 using Intel.SBA.Common.UI.ViewModels;
 using Intel.SBA.UI.ConfigurationWizard.Properties;
-using Intel.SBA.UI.ConfigurationWizard.Views.PreferencesAndFeedback;
 
 namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SoftwareMonitor
 {
