@@ -16,7 +16,7 @@ using Intel.SBA.ServiceManager.Common;
 
 namespace IntelSba
 {
-    internal class SbaFwManager : ISbaFwManager
+    public class SbaFwManager : ISbaFwManager
     {
         public class Account
         {

@@ -31,7 +31,7 @@ namespace Intel.SBA.ServiceManager.Service
         }
 
         /// <summary>The parts of the service with the data they import, as the service holds them.</summary>
-        internal CompositionContainer Container
+        internal CompositionContainer Parts
         {
             get { return _container; }
         }

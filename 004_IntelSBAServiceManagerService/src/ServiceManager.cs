@@ -1505,8 +1505,6 @@ namespace Intel.SBA.ServiceManager.Service
                 SyncFwTime();
             }
 
-            _timer = new System.Threading.Timer(CheckForUpdate);
-
             DiscoveryZoneHandler.PrepareSbaToWorkWithDiscoveryZone();
             LoadConfiguration();
             SetNotifierIfNeeded();
