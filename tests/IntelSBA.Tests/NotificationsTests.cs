@@ -11,6 +11,7 @@ using Intel.SBA.Common.Configuration;
 using Intel.SBA.Common.UI;
 using Intel.SBA.IsvSdk.Common;
 using Intel.SBA.ServiceManager.Common;
+using Intel.SBA.ServiceManager.Tools;
 using Intel.SBA.Utils;
 using Windows.UI.Notifications;
 using Xunit;
@@ -24,8 +25,9 @@ namespace IntelSBA.Tests
 
     /// <summary>
     /// The notifications helper (009). Its start exits at the signature check, so the tests begin
-    /// behind it: they build the helper's Notifications object, which watches the event log, and
-    /// write to the log as the service does. Toasts go through the toast stand-in.
+    /// behind it: they build the helper's Notifications object, which watches the event log, and post
+    /// messages through the service's own Messages, which writes them there. Toasts go through the
+    /// toast stand-in; a copy of sleep named like the carousel stands for a running suite UI.
     /// </summary>
     [Collection("Notifications")]
     public class NotificationsTests : IDisposable
@@ -36,6 +38,7 @@ namespace IntelSBA.Tests
         private readonly StringWriter _output = new StringWriter();
         private readonly TextWriter _console = Console.Out;
         private readonly List<Process> _uis = new List<Process>();
+        private readonly Messages _service = new Messages();
         private IDisposable _notifications;
 
         public NotificationsTests()
@@ -51,17 +54,18 @@ namespace IntelSBA.Tests
             ToastNotifier.Shown -= OnShown;
             Console.SetOut(_console);
             _notifications?.Dispose();
-            _uis.ForEach(ui => { ui.Kill(); ui.WaitForExit(); });
+            StopUis();
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
             Directory.Delete(_folder, true);
         }
 
+        /// <summary>Keeps each toast shown with the line the stand-in printed for it.</summary>
         private void OnShown(ToastNotification toast)
         {
             _toasts.Add(Tuple.Create(toast, _output.ToString().TrimEnd().Split('\n').Last()));
         }
 
-        /// <summary>Starts the helper's Notifications object, as Main does behind the check.</summary>
+        /// <summary>Builds the helper's Notifications object, as Main does behind the check.</summary>
         private void StartNotifications()
         {
             var type = typeof(ToastNotifier).Assembly.GetType("Intel.SBA.Notifications.Notifications");
@@ -69,7 +73,6 @@ namespace IntelSBA.Tests
             Assert.False((bool)type.GetProperty("Error").GetValue(_notifications));
         }
 
-        /// <summary>A running process with the carousel's name (a copy of sleep).</summary>
         private void StartCarousel()
         {
             string program = Path.Combine(_folder, pipes.CAROUSEL_PROCESS);
@@ -78,24 +81,28 @@ namespace IntelSBA.Tests
             Thread.Sleep(200);
         }
 
-        /// <summary>The service's message, written to the event log as the service writes it.</summary>
-        private static Guid Post(MessagesId id, SeverityLevel level, string title = "Update", string text = "A new version is ready")
+        private void StopUis()
         {
-            var message = new SbaMessage
-            {
-                Timestamp = DateTime.Now, ApplicationId = Guid.NewGuid(), ApplicationName = GlobalApplicationInfo.ProductName,
-                EventId = (int)id, EventSeverityLevel = level, EventTitle = title, Message = text
-            };
-            EventLog.WriteEntry(MessageEventWatcherImpl.EVENT_SOURCE, Serializer.SerializeObject(message), EventLogEntryType.Information, (int)id);
-            return message.ApplicationId;
+            _uis.ForEach(ui => { ui.Kill(); ui.WaitForExit(); });
+            _uis.Clear();
         }
 
-        /// <summary>Waits until the helper has logged that the message arrived.</summary>
-        private static void WaitUntilHandled(Guid applicationId)
+        private static long LogLength()
         {
-            for (int i = 0; i < 200 && !(File.Exists(SbaLogger.Instance.LogFile) && File.ReadAllText(SbaLogger.Instance.LogFile).Contains(applicationId.ToString())); i++)
+            return File.Exists(SbaLogger.Instance.LogFile) ? new FileInfo(SbaLogger.Instance.LogFile).Length : 0;
+        }
+
+        private static string LogSince(long offset)
+        {
+            if (!File.Exists(SbaLogger.Instance.LogFile))
             {
-                Thread.Sleep(100);
+                return "";
+            }
+            using (var file = File.OpenRead(SbaLogger.Instance.LogFile))
+            using (var reader = new StreamReader(file))
+            {
+                file.Seek(offset, SeekOrigin.Begin);
+                return reader.ReadToEnd();
             }
         }
 
@@ -147,15 +154,23 @@ namespace IntelSBA.Tests
         public void ServiceMessageBecomesToastWhileAUiRuns()
         {
             StartNotifications();
-            WaitUntilHandled(Post(MessagesId.SW_UPDATE_AVAILABLE, SeverityLevel.Information, "Early", "No UI"));
+            long logged = LogLength();
+            _service.AddMessageWithProductNameAsTitle(MessagesId.ErrorExport, MessagesId.ErrorTitle, SeverityLevel.Error, SeverityLevel.Information);
+            for (int i = 0; i < 200 && !LogSince(logged).Contains($"EventId:'{(int)MessagesId.ErrorExport}'"); i++)
+            {
+                Thread.Sleep(100);
+            }
             StartCarousel();
-            Post(MessagesId.SW_UPDATE_AVAILABLE, SeverityLevel.Ignore, "Ignored");
-            Post(MessagesId.NoLocalization, SeverityLevel.Information);
-            Post(MessagesId.SW_UPDATE_AVAILABLE, SeverityLevel.Information);
-            Post(MessagesId.Export, SeverityLevel.Success, "Export", "Done");
+            _service.AddMessageWithProductNameAsTitle(MessagesId.NoPowerPackageFound, MessagesId.NoLocalization, SeverityLevel.Ignore, SeverityLevel.Ignore);
+            _service.AddMessageWithProductNameAsTitle(MessagesId.ServicePasswordChanged, MessagesId.NoLocalization, SeverityLevel.Happy, SeverityLevel.Happy);
+            // The service never writes NoLocalization to the log; another writer might, in its format.
+            var none = new SbaMessage { ApplicationName = "SBA", EventId = (int)MessagesId.NoLocalization };
+            EventLog.WriteEntry(MessageEventWatcherImpl.EVENT_SOURCE, Serializer.SerializeObject(none), EventLogEntryType.Information, none.EventId);
+            _service.AddMessageWithProductNameAsTitle(MessagesId.SW_UPDATE_AVAILABLE, MessagesId.NoLocalization, SeverityLevel.Information, SeverityLevel.Information);
+            _service.AddMessageWithProductNameAsTitle(MessagesId.Export, MessagesId.SuccessTitle, SeverityLevel.Information, SeverityLevel.Information);
 
-            // Without a UI, filtered (Ignore) and None (NoLocalization): no toast.
-            Assert.Equal("Toast [IntelSBA.Toast]: Update:A new version is ready (launch 'settings')", NextToast().Item2);
+            // No toast without a UI, nor for the filtered (Ignore, Happy) or the None (NoLocalization) message.
+            Assert.Equal("Toast [IntelSBA.Toast]: SBA:A software update is available. (launch 'settings')", NextToast().Item2);
             string general = string.Format(Intel.SBA.Common.UI.Properties.Resources.ToastGeneralMessage_toastTablet, GlobalApplicationInfo.ProductName);
             Assert.Equal("Toast [IntelSBA.Toast]: " + general + " (launch '')", NextToast().Item2);
         }
@@ -165,8 +180,8 @@ namespace IntelSBA.Tests
         {
             StartNotifications();
             StartCarousel();
-            Post(MessagesId.SW_UPDATE_AVAILABLE, SeverityLevel.Error);
-            Post(MessagesId.IntegrationModeOn, SeverityLevel.Information);
+            _service.AddMessageWithProductNameAsTitle(MessagesId.SW_UPDATE_AVAILABLE, MessagesId.NoLocalization, SeverityLevel.Information, SeverityLevel.Information);
+            _service.AddMessageWithProductNameAsTitle(MessagesId.Export, MessagesId.SuccessTitle, SeverityLevel.Information, SeverityLevel.Information);
             ToastNotification alert = NextToast().Item1, general = NextToast().Item1;
 
             Assert.Equal(new[] { "-startapplication", "settings" }, ClickAndReceive(alert));
@@ -193,8 +208,7 @@ namespace IntelSBA.Tests
             }
 
             // No UI running: the click does nothing.
-            _uis.ForEach(ui => { ui.Kill(); ui.WaitForExit(); });
-            _uis.Clear();
+            StopUis();
             Assert.Null(ClickAndReceive(alert));
         }
 
@@ -203,20 +217,14 @@ namespace IntelSBA.Tests
         {
             StartNotifications();
             StartCarousel();
-            Post(MessagesId.ErrorExport, SeverityLevel.Error, "Export", "Failed");
+            _service.AddMessageWithProductNameAsTitle(MessagesId.ErrorExport, MessagesId.ErrorTitle, SeverityLevel.Error, SeverityLevel.Information);
             ToastNotification toast = NextToast().Item1;
-            long logged = File.Exists(SbaLogger.Instance.LogFile) ? new FileInfo(SbaLogger.Instance.LogFile).Length : 0;
+            long logged = LogLength();
 
             toast.Dismiss();
             toast.Fail(new InvalidOperationException("no shortcut"));
 
-            string log;
-            using (var file = File.OpenRead(SbaLogger.Instance.LogFile))
-            using (var reader = new StreamReader(file))
-            {
-                file.Seek(logged, SeekOrigin.Begin);
-                log = reader.ReadToEnd();
-            }
+            string log = LogSince(logged);
             Assert.Contains("VERBOSE Toast Dismissed:", log);
             Assert.Contains("ERROR Toast failed: 'no shortcut'", log);
         }
