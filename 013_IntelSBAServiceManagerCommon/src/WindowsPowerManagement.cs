@@ -52,7 +52,7 @@ namespace Intel.SBA.ServiceManager.Common
             }
             finally
             {
-                NativeMethods.LocalFree(schemePointer);
+                Marshal.FreeHGlobal(schemePointer);
             }
         }
 
@@ -83,9 +83,6 @@ namespace Intel.SBA.ServiceManager.Common
 
             [DllImport("powrprof.dll")]
             internal static extern uint PowerWriteDCValueIndex(IntPtr rootPowerKey, ref Guid schemeGuid, ref Guid subGroupGuid, ref Guid settingGuid, uint value);
-
-            [DllImport("kernel32.dll")]
-            internal static extern IntPtr LocalFree(IntPtr memory);
         }
     }
 }

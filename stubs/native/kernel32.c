@@ -1,10 +1,8 @@
-/* Stand-in for the two kernel32.dll functions of the power management part (and LocalFree, which
- * frees what PowerGetActiveScheme gives), built into libkernel32.so for Mono.
+/* Stand-in for the two kernel32.dll functions of the power management part, built into
+ * libkernel32.so for Mono (the service's exe.config maps kernel32.dll to it: Mono keeps that name).
  * SetThreadExecutionState keeps each thread's execution state and returns the previous one, as
  * Windows does (a thread starts with ES_CONTINUOUS). IsSystemResumeAutomatic answers whether the
  * last wake-up happened without a user: no wake-up happens here, so FALSE. */
-#include <stdlib.h>
-
 #define ES_CONTINUOUS 0x80000000u
 
 static __thread unsigned int thread_state = ES_CONTINUOUS;
@@ -19,10 +17,4 @@ unsigned int SetThreadExecutionState(unsigned int flags)
 int IsSystemResumeAutomatic(void)
 {
     return 0;
-}
-
-void *LocalFree(void *memory)
-{
-    free(memory);
-    return NULL;
 }
