@@ -51,7 +51,7 @@ namespace IntelSBA.Tests
                 key.SetValue("CurrentMajorVersionNumber", 10, RegistryValueKind.DWord);
             }
             Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").Close();
-            Registry.ClassesRoot.DeleteSubKeyTree("intelsba", false);
+            DiscoveryZoneHandler.RemoveDZHandlers();
         }
 
         public void Dispose()
@@ -100,8 +100,21 @@ namespace IntelSBA.Tests
         {
             if (_service != null)
             {
+                // Mono's Application.Exit (in Stop) ends only the calling thread's loop: the clock
+                // watcher's form is closed on its own thread, and a new one starts only after it ended
+                // (Mono's X11 driver crashes with many at once).
+                var clockWatcher = Field<System.Threading.Thread>(Service, "_timeWatcherThread");
+                for (int wait = 0; wait < 500 && clockWatcher.IsAlive && System.Windows.Forms.Application.OpenForms.Count == 0; wait++)
+                {
+                    System.Threading.Thread.Sleep(20);
+                }
+                foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+                {
+                    form.Invoke((Action)form.Close);
+                }
                 _service.StopService();
                 _service = null;
+                Assert.True(clockWatcher.Join(TimeSpan.FromSeconds(10)));
             }
         }
 
