@@ -14,6 +14,8 @@ namespace Intel.SBA.SoftwareMonitor.Common
             ApplicationName = data.ApplicationName;
             Guid = data.Guid;
             IsResellerTask = data.IsResellerTask;
+            ExecutableName = data.ExecutableName;
+            IsService = data.IsService;
         }
 
         public string ApplicationName { get; set; }
@@ -21,5 +23,11 @@ namespace Intel.SBA.SoftwareMonitor.Common
 
         /// <summary>Added by a reseller (not by the OEM).</summary>
         public bool IsResellerTask { get; set; }
+
+        /// <summary>The process (its executable name without ".exe") or the service to watch.</summary>
+        public string ExecutableName { get; set; }
+
+        /// <summary>ExecutableName names a service, not a process.</summary>
+        public bool IsService { get; set; }
     }
 }

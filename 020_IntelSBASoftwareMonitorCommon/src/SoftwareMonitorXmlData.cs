@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Intel.SBA.Common.Configuration;
 using Intel.SBA.Utils;
@@ -27,9 +28,24 @@ namespace Intel.SBA.SoftwareMonitor.Common
     /// <summary>The order and defaults of the monitored programs (SoftwareMonitorDataOrder.xml).</summary>
     public class SoftwareMonitorOrderAndDefaultData : XmlFile<SoftwareMonitorOrderAndDefaultData>
     {
+        public SoftwareMonitorOrderAndDefaultData()
+        {
+            SoftwarePrioritiesAndIsRecommended = new List<SoftwarePriorityAndIsRecommended>();
+        }
+
         protected override string DefaultFileName
         {
             get { return SoftwareMonitorXmlData.FilePrefix + "Order.xml"; }
         }
+
+        public List<SoftwarePriorityAndIsRecommended> SoftwarePrioritiesAndIsRecommended { get; set; }
+    }
+
+    /// <summary>The place of one monitored program (1 = first) and whether it is monitored by default.</summary>
+    public class SoftwarePriorityAndIsRecommended
+    {
+        public Guid SoftwareGuid { get; set; }
+        public int Priority { get; set; }
+        public bool IsRecommended { get; set; }
     }
 }
