@@ -1,0 +1,17 @@
+using System.Windows;
+using Intel.SBA.Common.UI.Contracts;
+
+namespace Intel.SBA.UI.ConfigurationWizard.Views.ProductIcon
+{
+    /// <summary>
+    /// The product icon page's DataTemplate, merged into the application's resources.
+    /// </summary>
+    [ApplicationResources]
+    internal partial class ApplicationDictionary : ResourceDictionary
+    {
+        public ApplicationDictionary()
+        {
+            InitializeComponent();
+        }
+    }
+}
