@@ -2,12 +2,15 @@
  * into libSbaUpdate.so for Mono. The update service is a file: $SBA_UPDATE_FEED holds the newest
  * version ("major.minor.build.revision"). A session compares it with the installed version; the
  * configuration notice is appended to the feed's ".events" file. Without a feed the service cannot
- * be reached: error 1. */
+ * be reached: error 1. Sessions are handles into a small table, so closing one twice is harmless. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 
-typedef struct { int status; } session_t;
+typedef struct { int open; int status; } session_t;
+
+static session_t sessions[16];
+static unsigned int next_session;
 
 static int compare_versions(const char *a, const char *b)
 {
@@ -34,16 +37,15 @@ int SbaUpdateInit(const char *installed_version, session_t **session)
     fclose(file);
     if (read != 1)
         return 2;
-    *session = malloc(sizeof(session_t));
-    if (*session == NULL)
-        return 3;
+    *session = &sessions[next_session++ % 16];
+    (*session)->open = 1;
     (*session)->status = compare_versions(installed_version, latest) < 0 ? 1 : 0; /* 1: available, 0: current */
     return 0;
 }
 
 int SbaUpdateGetStatus(session_t *session, int *status)
 {
-    if (session == NULL)
+    if (session == NULL || !session->open)
         return 4;
     *status = session->status;
     return 0;
@@ -51,7 +53,8 @@ int SbaUpdateGetStatus(session_t *session, int *status)
 
 void SbaUpdateCleanup(session_t *session)
 {
-    free(session);
+    if (session != NULL)
+        session->open = 0;
 }
 
 int SbaUpdateNotifyConfigured(const char *installed_version)
