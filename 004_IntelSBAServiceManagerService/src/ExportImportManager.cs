@@ -9,6 +9,7 @@ using Intel.SBA.Common.Configuration;
 using Intel.SBA.Common.Unsafe;
 using Intel.SBA.ConfigurationData;
 using Intel.SBA.ServiceManager.Common;
+using Intel.SBA.IsvSdk.Common;
 using Intel.SBA.ServiceManager.Common.Contracts;
 using Intel.SBA.Utils;
 

@@ -15,7 +15,7 @@ namespace Intel.SBA.ServiceManager.Service
     using Intel.SBA.ServiceManager.Tools;
     using Intel.SBA.Utils;
 
-    using XmlDictionary = Intel.SBA.Utils.XmlSerializableDictionary<string, string>;
+    using XmlDictionary = Intel.SBA.IsvSdk.Common.XmlSerializableDictionary<string, string>;
 
     [Export(typeof(IResellerUiSettingsConfigurationManager))]
     internal class ResellerUiSettingsConfigurationManager : IResellerUiSettingsConfigurationManager

@@ -68,7 +68,7 @@ namespace Intel.SBA.ServiceManager.Service
         /// </summary>
         private void LoadAllUiSettings(Dictionary<string,Intel.SBA.Common.Configuration.UiSettingsData> allUiSettings, bool isAuditMode)
         {
-            var dictionaryToUpdate = new Intel.SBA.Utils.XmlSerializableDictionary<string, string>();
+            var dictionaryToUpdate = new XmlSerializableDictionary<string, string>();
 
             foreach (var item in allUiSettings)
             {

@@ -15,7 +15,7 @@ namespace Intel.SBA.ServiceManager.Common
         public ServiceCredentials()
         {
             SBASecData = new SecData();
-            IsvPasswordHashes = new Intel.SBA.Utils.XmlSerializableDictionary<string, string>();
+            IsvPasswordHashes = new Intel.SBA.IsvSdk.Common.XmlSerializableDictionary<string, string>();
         }
 
         public ServiceCredentials(Credentials fwCredentials, SecureString servicePassword, string remediationQuestion, SecureString remediationAnswer, bool isManager, string computerName)
@@ -64,7 +64,7 @@ namespace Intel.SBA.ServiceManager.Common
         }
 
         /// <summary>ISV application id to the hash of its password.</summary>
-        public Intel.SBA.Utils.XmlSerializableDictionary<string, string> IsvPasswordHashes { get; set; }
+        public Intel.SBA.IsvSdk.Common.XmlSerializableDictionary<string, string> IsvPasswordHashes { get; set; }
 
         /// <summary>The signing key pair, as RSA key XML.</summary>
         public string SigningKey { get; set; }

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using System.IO;
 using Intel.SBA.Common.Configuration;
+using Intel.SBA.IsvSdk.Common;
 using Intel.SBA.ServiceManager.Common.Contracts;
 using Intel.SBA.Utils;
 

@@ -1,3 +1,4 @@
+using Intel.SBA.IsvSdk.Common;
 using Intel.SBA.Utils;
 
 namespace Intel.SBA.ConfigurationData
