@@ -112,8 +112,6 @@ namespace Intel.SBA.ServiceManager.Common.Contracts
     public interface IResellerUiSettingsConfigurationManager
     {
         void LoadResellerUiSettingsData(bool isAuditMode, bool serviceConfigured);
-
-        string GetResellerUiSettingsData(string lang);
     }
 
     /// <summary>The service's stored data.</summary>
