@@ -33,16 +33,55 @@ namespace Intel.SBA.Utils
             _logFile = Path.Combine(folder, Path.GetFileNameWithoutExtension(applicationName) + ".log");
         }
 
-        public void Error(string message) { Write("ERROR", message); }
-        public void Error(Exception exception) { Write("ERROR", exception.ToString()); }
-        public void Error(Exception exception, string message) { Write("ERROR", message + Environment.NewLine + exception); }
-        public void Warning(string message) { Write("WARNING", message); }
-        public void Warning(Exception exception) { Write("WARNING", exception.ToString()); }
-        public void Info(string message) { Write("INFO", message); }
-        public void Info(Exception exception) { Write("INFO", exception.ToString()); }
-        public void Verbose(string message) { Write("VERBOSE", message); }
-        public void Verbose(Exception exception) { Write("VERBOSE", exception.ToString()); }
-        public void SupportInfo(string message) { Write("SUPPORT", message); }
+        public void Error(string message)
+        {
+            Write("ERROR", message);
+        }
+
+        public void Error(Exception exception)
+        {
+            Write("ERROR", exception.ToString());
+        }
+
+        public void Error(Exception exception, string message)
+        {
+            Write("ERROR", message + Environment.NewLine + exception);
+        }
+
+        public void Warning(string message)
+        {
+            Write("WARNING", message);
+        }
+
+        public void Warning(Exception exception)
+        {
+            Write("WARNING", exception.ToString());
+        }
+
+        public void Info(string message)
+        {
+            Write("INFO", message);
+        }
+
+        public void Info(Exception exception)
+        {
+            Write("INFO", exception.ToString());
+        }
+
+        public void Verbose(string message)
+        {
+            Write("VERBOSE", message);
+        }
+
+        public void Verbose(Exception exception)
+        {
+            Write("VERBOSE", exception.ToString());
+        }
+
+        public void SupportInfo(string message)
+        {
+            Write("SUPPORT", message);
+        }
 
         private void Write(string level, string message)
         {

@@ -12,6 +12,8 @@ namespace Intel.SBA.Common.Configuration
     /// </summary>
     public class UiAllApplicationsData : XmlFile<UiAllApplicationsData>
     {
+        private static List<ApplicationModelBase> _customApps = new List<ApplicationModelBase>();
+
         public UiAllApplicationsData()
         {
             AllApplications = new List<ApplicationModelBase>();
@@ -36,7 +38,11 @@ namespace Intel.SBA.Common.Configuration
 
         /// <summary>The non-Intel tiles that are not installed with the product (custom and backup applications).</summary>
         [System.Xml.Serialization.XmlIgnore]
-        public static List<ApplicationModelBase> CustomApps { get; private set; } = new List<ApplicationModelBase>();
+        public static List<ApplicationModelBase> CustomApps
+        {
+            get { return _customApps; }
+            private set { _customApps = value; }
+        }
 
         public static UiAllApplicationsData LoadOrder()
         {

@@ -12,16 +12,55 @@ namespace Intel.SBA.ServiceManager.Tools
     {
         private readonly SbaLogger _log = SbaLogger.Instance;
 
-        public void Critical(string message) { _log.Error("CRITICAL " + message); }
-        public void Critical(Exception exception) { _log.Error(exception, "CRITICAL"); }
-        public void Error(string message) { _log.Error(message); }
-        public void Error(Exception exception) { _log.Error(exception); }
-        public void Error(Exception exception, string message) { _log.Error(exception, message); }
-        public void Warning(string message) { _log.Warning(message); }
-        public void Info(string message) { _log.Info(message); }
-        public void Verbose(object message) { _log.Verbose(Convert.ToString(message)); }
-        public void SupportInfo(string message) { _log.SupportInfo(message); }
-        public void SupportInfo(Exception exception, string message) { _log.SupportInfo(message + Environment.NewLine + exception); }
+        public void Critical(string message)
+        {
+            _log.Error("CRITICAL " + message);
+        }
+
+        public void Critical(Exception exception)
+        {
+            _log.Error(exception, "CRITICAL");
+        }
+
+        public void Error(string message)
+        {
+            _log.Error(message);
+        }
+
+        public void Error(Exception exception)
+        {
+            _log.Error(exception);
+        }
+
+        public void Error(Exception exception, string message)
+        {
+            _log.Error(exception, message);
+        }
+
+        public void Warning(string message)
+        {
+            _log.Warning(message);
+        }
+
+        public void Info(string message)
+        {
+            _log.Info(message);
+        }
+
+        public void Verbose(object message)
+        {
+            _log.Verbose(Convert.ToString(message));
+        }
+
+        public void SupportInfo(string message)
+        {
+            _log.SupportInfo(message);
+        }
+
+        public void SupportInfo(Exception exception, string message)
+        {
+            _log.SupportInfo(message + Environment.NewLine + exception);
+        }
 
         public void Log(LoggingLevel level, string message)
         {

@@ -52,7 +52,11 @@ namespace Intel.SBA.ServiceManager.Common
                 SbaLogger.Instance.Warning(ex);
                 return;
             }
-            EventArrived?.Invoke(message);
+            Action<SbaMessage> handler = EventArrived;
+            if (handler != null)
+            {
+                handler(message);
+            }
         }
 
         public void Dispose()

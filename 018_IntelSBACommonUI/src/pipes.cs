@@ -61,7 +61,11 @@ namespace Intel.SBA.Common.UI
                     }
                 }
             }
-            catch (Exception e) when (e is TimeoutException || e is IOException)
+            catch (TimeoutException e)
+            {
+                SbaLogger.Instance.Warning($"Could not send to pipe '{pipeName}': {e.Message}");
+            }
+            catch (IOException e)
             {
                 SbaLogger.Instance.Warning($"Could not send to pipe '{pipeName}': {e.Message}");
             }

@@ -47,7 +47,11 @@ namespace Windows.UI.Notifications
             var texts = document.GetElementsByTagName("text").Cast<System.Xml.XmlNode>().Select(t => t.InnerText);
             Console.WriteLine("Toast [{0}]: {1} (launch '{2}')", _applicationId, string.Join(" | ", texts),
                 document.DocumentElement.GetAttribute("launch"));
-            Shown?.Invoke(notification);
+            Action<ToastNotification> handler = Shown;
+            if (handler != null)
+            {
+                handler(notification);
+            }
         }
     }
 
@@ -58,7 +62,7 @@ namespace Windows.UI.Notifications
             Content = content;
         }
 
-        public XmlDocument Content { get; }
+        public XmlDocument Content { get; private set; }
 
         public event TypedEventHandler<ToastNotification, object> Activated;
         public event TypedEventHandler<ToastNotification, ToastDismissedEventArgs> Dismissed;
@@ -67,19 +71,31 @@ namespace Windows.UI.Notifications
         /// <summary>The user clicks the toast.</summary>
         public void Activate()
         {
-            Activated?.Invoke(this, null);
+            TypedEventHandler<ToastNotification, object> handler = Activated;
+            if (handler != null)
+            {
+                handler(this, null);
+            }
         }
 
         /// <summary>The user or the system dismisses the toast.</summary>
         public void Dismiss()
         {
-            Dismissed?.Invoke(this, new ToastDismissedEventArgs());
+            TypedEventHandler<ToastNotification, ToastDismissedEventArgs> handler = Dismissed;
+            if (handler != null)
+            {
+                handler(this, new ToastDismissedEventArgs());
+            }
         }
 
         /// <summary>Windows fails to show the toast.</summary>
         public void Fail(Exception errorCode)
         {
-            Failed?.Invoke(this, new ToastFailedEventArgs(errorCode));
+            TypedEventHandler<ToastNotification, ToastFailedEventArgs> handler = Failed;
+            if (handler != null)
+            {
+                handler(this, new ToastFailedEventArgs(errorCode));
+            }
         }
     }
 
@@ -94,6 +110,6 @@ namespace Windows.UI.Notifications
             ErrorCode = errorCode;
         }
 
-        public Exception ErrorCode { get; }
+        public Exception ErrorCode { get; private set; }
     }
 }

@@ -381,7 +381,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
                 {
                     fields.Add(Resources_Wizard.BackupRestoreView_TEXT_FOR_LINK);
                 }
-                if (!StringUtils.IsTrimmedStringNullOrEmpty(app.DescriptionLinkUri?.ToString()))
+                if (!StringUtils.IsTrimmedStringNullOrEmpty(app.DescriptionLinkUri == null ? null : app.DescriptionLinkUri.ToString()))
                 {
                     fields.Add(Resources_Wizard.LocalizationDetailsViewModel_UpdateCustomAppsStringsToLocalize_Link_to_web_page);
                 }
@@ -904,7 +904,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
                                                     case Utils.FieldType.CustomAppDescriptionLink:
                                                         {
                                                             // The link is compared as text, like the other fields.
-                                                            if (!lang.FieldData.Equals(app.DescriptionLinkUri?.ToString()))
+                                                            if (!lang.FieldData.Equals(app.DescriptionLinkUri == null ? null : app.DescriptionLinkUri.ToString()))
                                                             {
                                                                 LocalizationRequireCert = true;
                                                             }
