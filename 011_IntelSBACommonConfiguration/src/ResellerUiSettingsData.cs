@@ -10,6 +10,11 @@ namespace Intel.SBA.Common.Configuration
     /// </summary>
     public class ResellerUiSettingsData : XmlFile<ResellerUiSettingsData>
     {
+        public ResellerUiSettingsData()
+        {
+            Languages = new List<string>();
+        }
+
         protected override string DefaultFileName
         {
             get { return LocalizedMessages.GetMessage(NonLocalizedMessagesId.ResellerUiFleName); }

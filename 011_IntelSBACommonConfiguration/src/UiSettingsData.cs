@@ -10,6 +10,11 @@ namespace Intel.SBA.Common.Configuration
     /// </summary>
     public class UiSettingsData : XmlFile<UiSettingsData>
     {
+        public UiSettingsData()
+        {
+            Languages = new List<string>();
+        }
+
         protected override string DefaultFileName
         {
             get { return LocalizedMessages.GetMessage(NonLocalizedMessagesId.UiSettingsDataFileName); }

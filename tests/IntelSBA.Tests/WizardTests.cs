@@ -83,6 +83,8 @@ namespace IntelSBA.Tests
             ResellerUiSettingsData missing = XmlFile<ResellerUiSettingsData>.LoadSpecificLocal(_folder + Message(NonLocalizedMessagesId.ResellerUiSettingsDataXmlFileName), lang: "de-DE");
             Assert.Equal(ConfigurationFileLoadStatus.FileNotExist, missing.FileLoadStatus);
             Assert.Null(missing.ContactDetails);
+            // Its languages are an empty list, as a new UiSettingsData's: the Localization page counts them.
+            Assert.Empty(missing.Languages.Concat(new UiSettingsData().Languages));
         }
 
         [Fact]
@@ -97,6 +99,8 @@ namespace IntelSBA.Tests
             // As the pages' base reads the product list: the unsigned file gives nothing to replace the wizard's list.
             Assert.Null(CertifiedXml.LoadOrConfirmUnsigned(() => UiApplicationsData.Load(_folder + prefix + ".xml", XmlFileSecurity.ProductionMode)));
             Assert.Equal(new[] { "Kept" }, UiApplicationsData.Load(_folder + prefix + "CW.xml", XmlFileSecurity.None).Applications.Select(app => app.ApplicationName));
+            // The apps page reads its saved selection back from the file that the wizard saves.
+            Assert.Equal(prefix + "CW.xml", Message(NonLocalizedMessagesId.UiFolderName) + Message(NonLocalizedMessagesId.IntelApplicationsFileName) + "CW.xml");
         }
 
         [Fact]
