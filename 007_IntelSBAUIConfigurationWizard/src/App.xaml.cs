@@ -1,7 +1,10 @@
 using System.ComponentModel.Composition.Hosting;
+using System.Linq;
 using System.Windows;
 using Intel.SBA.Common.UI.Contracts;
+using Intel.SBA.Common.UI.Controls;
 using Intel.SBA.UI.ConfigurationWizard.Internal;
+using Intel.SBA.UI.ConfigurationWizard.Properties;
 using Intel.SBA.UI.ConfigurationWizard.ViewModels;
 using Intel.SBA.UI.ConfigurationWizard.ViewModels.Shell;
 using Intel.SBA.UI.ConfigurationWizard.Views.Shell;
@@ -19,7 +22,10 @@ namespace Intel.SBA.UI.ConfigurationWizard
             base.OnStartup(e);
 
             // First, before any settings are read: an imported setup moves ApplicationDataPath.
-            ConfigurationWizardViewModelBase.ExtractSetupToTempFolder(e);
+            if (!ConfigurationWizardViewModelBase.ExtractSetupToTempFolder(e) && e.Args.Contains("/import"))
+            {
+                MessageBoxView.WizardWarn(Resources_Wizard.ImportCustomizations_InvalidFilePath);
+            }
 
             var container = new CompositionContainer(new AssemblyCatalog(typeof(App).Assembly));
 

@@ -143,6 +143,15 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.ScaleInstaller
                 MessageBoxView.WizardWarn(Resources_Wizard.ScaleInstallerView_Where_to_locate);
                 return false;
             }
+            try
+            {
+                Path.GetFullPath(DestinationFolder);
+            }
+            catch (Exception)
+            {
+                MessageBoxView.WizardWarn(Resources_Wizard.ScaleInstallerView_Where_to_locate);
+                return false;
+            }
             if (InstallSba)
             {
                 if (StringUtils.IsTrimmedStringNullOrEmpty(SbaInstallationFile) || !File.Exists(SbaInstallationFile))
