@@ -14,6 +14,7 @@ seed() { # seed <key path under HKLM, lower case> <values.xml content>
 seed "software/microsoft/windows/currentversion/setup/state" '<value name="ImageState" type="string">IMAGE_STATE_COMPLETE</value>'
 seed "software/microsoft/windows nt/currentversion" '<value name="CurrentMajorVersionNumber" type="int">10</value><value name="CurrentVersion" type="string">6.3</value>'
 seed "software/microsoft/windows/currentversion/run" ''
+seed "software/intel/sba" '' # the product's key (RegistryInterface), empty, as its installer creates it
 mkdir -p "$SBA_STATE/eventlog" "$SBA_STATE/stubs"
 export MONO_REGISTRY_PATH="$SBA_STATE/registry" MONO_EVENTLOG_TYPE="local:$SBA_STATE/eventlog"
 export SBA_STUB_STATE="$SBA_STATE/stubs" SBA_UPDATE_FEED="$SBA_STATE/update-feed" LD_LIBRARY_PATH="$SBA_STATE/bin"

@@ -31,7 +31,7 @@ namespace IntelSba
             public ProvisioningMode ProvisioningMode = ProvisioningMode.CCM_PROVISIONED;
             public PowerPackage PowerPackage = PowerPackage.Standard;
             public string HeciVersion = "11.0.0.1202";
-            public List<Realm> RequiredRealms = new List<Realm> { Realm.Redirection, Realm.RemoteControl };
+            public Realm[] RequiredRealms = { Realm.Redirection, Realm.RemoteControl };
             public bool Configured;
             public List<Account> Accounts = new List<Account>();
             public DateTime LastTimeSync;

@@ -1,18 +1,20 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
+using System.Globalization;
 using System.ServiceProcess;
 using Intel.SBA.Common.Contracts;
 using Intel.SBA.ConfigurationData;
 using Intel.SBA.ServiceManager.Common.Contracts;
 using Intel.SBA.ServiceManager.Tools;
+using Intel.SBA.Utils;
 
 namespace Intel.SBA.ServiceManager.Service
 {
     /// <summary>
     /// The service process. It composes the service's MEF parts with the parts that hold its data
     /// (ServiceData, read from the application data folder), its messages and its log; checks for
-    /// an upgrade; starts every ServicePiece and then lets callers in. Power events go to every
-    /// piece.
+    /// an upgrade; applies the culture saved by SwitchServiceCulture; starts every ServicePiece and
+    /// then lets callers in. Power events go to every piece.
     /// </summary>
     public class SbaService : ServiceBase
     {
@@ -69,6 +71,11 @@ namespace Intel.SBA.ServiceManager.Service
         {
             _container = Compose();
             ServiceManager.StartCheckUpgrade();
+            string culture = _container.GetExportedValue<EnrollmentData>().LastKnownCulture;
+            if (culture != null)
+            {
+                LocalizedMessages.Culture = new CultureInfo(culture);
+            }
             _pieces = new List<ServicePiece>(_container.GetExportedValues<ServicePiece>());
             foreach (ServicePiece piece in _pieces)
             {

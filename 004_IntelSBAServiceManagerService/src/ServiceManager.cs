@@ -426,11 +426,11 @@ namespace Intel.SBA.ServiceManager.Service
         {
             try
             {
-                RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Intel\\Intel(R) Small Business Advantage", true);
+                RegistryKey registryKey = RegistryInterface.SbaRegistryKeyForWrite;
                 if (registryKey == null)
                 {
-                    Registry.LocalMachine.CreateSubKey("Software\\Intel\\Intel(R) Small Business Advantage");
-                    registryKey = Registry.LocalMachine.OpenSubKey("Software\\Intel\\Intel(R) Small Business Advantage", true);
+                    Registry.LocalMachine.CreateSubKey(RegistryInterface.SbaKeyPath);
+                    registryKey = RegistryInterface.SbaRegistryKeyForWrite;
                 }
                 registryKey.SetValue("ServiceConfigured", ServiceConfigured ? 1 : 0);
             }
@@ -715,7 +715,7 @@ namespace Intel.SBA.ServiceManager.Service
                 UnconfigureFw();
             }
 
-            _enrollmentData = new EnrollmentData();
+            _enrollmentData.Clear();
             _messages.Unconfigure();
             UnScheduleSelf();
             UnScheduleNotifier();
@@ -1677,7 +1677,7 @@ namespace Intel.SBA.ServiceManager.Service
         {
             try
             {
-                RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\Intel\\Intel(R) Small Business Advantage", true);
+                RegistryKey key = RegistryInterface.SbaRegistryKeyForWrite;
                 if (key == null)
                 {
                     SbaLogger.Instance.Warning("Can't open SBA registry Software\\Intel\\Intel(R) Small Business Advantage");
@@ -1729,7 +1729,7 @@ namespace Intel.SBA.ServiceManager.Service
         {
             try
             {
-                var key = Registry.LocalMachine.OpenSubKey("Software\\Intel\\Intel(R) Small Business Advantage");
+                var key = RegistryInterface.SbaRegistryKey;
                 var deviceId = key.GetValue("SBAdeviceId").ToString();
                 if (!deviceId.IsTrimmedStringNullOrEmpty())
                 {
@@ -1741,7 +1741,7 @@ namespace Intel.SBA.ServiceManager.Service
                 //do nothing RegistryKey.GetValue() may thow exception, String.trim() may throw NullReferenceException
             }
 
-            var rkNew = Registry.LocalMachine.CreateSubKey("Software\\Intel\\Intel(R) Small Business Advantage");
+            var rkNew = Registry.LocalMachine.CreateSubKey(RegistryInterface.SbaKeyPath);
             if (rkNew != null)
             {
                 rkNew.SetValue("SBAdeviceId", Guid.NewGuid());

@@ -332,9 +332,7 @@ namespace Intel.SBA.ServiceManager.Service
                 {
                     // The key is opened writable although only read, so without write access the
                     // open throws and the result is false.
-                    RegistryKey key =
-                        Registry.LocalMachine.OpenSubKey(
-                            "Software\\Intel\\Intel(R) Small Business Advantage", true);
+                    RegistryKey key = RegistryInterface.SbaRegistryKeyForWrite;
                     if (null == key) return false;
                     // The cast throws when NoMetro is missing or not a DWORD; the catch logs it
                     // and returns false.

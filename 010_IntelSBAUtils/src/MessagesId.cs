@@ -5,6 +5,8 @@ namespace Intel.SBA.Utils
     /// </summary>
     public enum MessagesId
     {
+        // First, so that an enrolment whose message was not chosen reports success.
+        EnrollmentSuccessful,
         AMTNotProvisionedOldAMT,
         BrowseUploadApplication,
         CheckForUpdateFailed1,
@@ -13,7 +15,6 @@ namespace Intel.SBA.Utils
         EnrollServiceErrorAlreadyEnrolled,
         EnrollServiceErrorComputerAlreadyConfigured,
         EnrollmentForIntegrationSuccessful,
-        EnrollmentSuccessful,
         ErrorExport,
         ErrorImport,
         ErrorTitle,

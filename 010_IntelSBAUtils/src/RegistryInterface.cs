@@ -37,7 +37,7 @@ namespace Intel.SBA.Utils
         }
 
         /// <summary>The product's key under HKEY_LOCAL_MACHINE\Software.</summary>
-        private static string SbaKeyPath
+        public static string SbaKeyPath
         {
             get { return @"Software\Intel\" + LocalizedMessages.GetUnlocalizedMessage(MessagesId.IntelSba); }
         }

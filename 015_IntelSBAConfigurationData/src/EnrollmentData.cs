@@ -48,6 +48,20 @@ namespace Intel.SBA.ConfigurationData
 
         /// <summary>The Windows release the service last ran on.</summary>
         public Intel.SBA.Utils.Version OperatingSystemVersionData { get; set; }
+
+        /// <summary>
+        /// Forgets the configuration, as a new EnrollmentData holds none. The object stays the one
+        /// the service saves, and the lock-out data stay the ones its lockers count in.
+        /// </summary>
+        public void Clear()
+        {
+            ServiceConfigured = false;
+            ServiceCredentials = new ServiceCredentials();
+            VproInteropData = new VproInteropData();
+            ConfigureEventSent = false;
+            LastKnownCulture = null;
+            OperatingSystemVersionData = new Intel.SBA.Utils.Version();
+        }
     }
 
     /// <summary>The state of the software update check.</summary>

@@ -136,6 +136,13 @@ namespace IntelSBA.Tests
             return Path.Combine(new[] { Root, "stubs" }.Concat(path).ToArray());
         }
 
+        private static System.Collections.Generic.IEnumerable<SbaMessage> LoggedMessages()
+        {
+            return new EventLog(MessageEventWatcherImpl.LOG_NAME).Entries.Cast<EventLogEntry>()
+                .Where(e => e.Source == MessageEventWatcherImpl.EVENT_SOURCE)
+                .Select(e => (SbaMessage)Serializer.DeserializeObject(e.Message, typeof(SbaMessage)));
+        }
+
         private static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(owner);
@@ -144,7 +151,10 @@ namespace IntelSBA.Tests
         [Fact] // S1
         public void StartMakesEveryPieceRunAndTheServiceReady()
         {
+            Directory.CreateDirectory(StubFile());
+            File.WriteAllText(StubFile("firmware.xml"), "<FirmwareState><HeciVersion>8.1.0.1</HeciVersion></FirmwareState>");
             Start();
+            Assert.Equal(1, RegistryInterface.SbaRegistryKey.GetValue("ShouldUpdateSWkit"));
             Assert.Equal(new[] { "PowerManagement", "ServiceManager" }, Field<System.Collections.Generic.List<ServicePiece>>(_service, "_pieces").Select(p => p.GetType().Name).OrderBy(n => n));
             Service.ValidateServiceReady();
             Stop();
@@ -181,6 +191,11 @@ namespace IntelSBA.Tests
             Assert.False(Service.FwConfigured);
             Restart();
             Assert.False(Service.ServiceConfigured);
+            Service.EnrollService(null, Secure("N3w-pass"), "Car?", Secure("Mini"), true, false, "PC2");
+            Service.UnconfigureService(Secure("N3w-pass"));
+            Service.EnrollService(null, Secure(Password), "Pet?", Secure("Rex"), true, false, "PC3");
+            Restart();
+            Assert.Equal("PC3", Service.GetComputerName());
         }
 
         [Fact] // S4
@@ -273,6 +288,7 @@ namespace IntelSBA.Tests
             Assert.True(Service.CheckForAvailableUpdate(out available));
             Assert.True(available && Service.IsUpdateAvailable());
             Assert.True(File.Exists(Path.Combine(Root, "TangoCreek.xml")));
+            Assert.Equal(typeof(SbaService).Assembly.GetName().Version.ToString(), TangoCreekXmlFile.Instance.Version);
         }
 
         [Fact] // S9
@@ -295,8 +311,10 @@ namespace IntelSBA.Tests
             Start();
             Service.SwitchServiceCulture("de-DE");
             Assert.Equal("de-DE", LocalizedMessages.Culture.Name);
-            Restart();
-            Assert.Equal("de-DE", Part<EnrollmentData>().LastKnownCulture);
+            Stop();
+            LocalizedMessages.Culture = null;
+            Start();
+            Assert.Equal("de-DE", LocalizedMessages.Culture.Name);
         }
 
         [Fact] // S11
@@ -330,6 +348,10 @@ namespace IntelSBA.Tests
             Assert.Throws<UnauthorizedAccessException>(() => manager.ImportProfile(Secure("crypt"), Secure("wrong"), profile, false, true));
             manager.ImportProfile(Secure("crypt"), Secure(Password), profile, false, true);
             Assert.Equal(1, Part<ExportImportData>().ImportedVersion);
+            Service.UnconfigureService(Secure(Password));
+            Restart();
+            ((ExportImportManager)Part<IExportImportManager>()).ImportProfile(Secure("crypt"), null, profile, false, true);
+            Assert.Equal(2, LoggedMessages().Count(m => m.EventId == (int)MessagesId.EnrollmentSuccessful));
         }
 
         [Fact] // the messages reach the event log as the notifier reads them (SeverityLevel.Information)
@@ -338,10 +360,7 @@ namespace IntelSBA.Tests
             StartConfigured();
             byte[] profile;
             ((ExportImportManager)Part<IExportImportManager>()).ExportProfile(Secure("crypt"), out profile);
-            var messages = new EventLog(MessageEventWatcherImpl.LOG_NAME).Entries.Cast<EventLogEntry>()
-                .Where(e => e.Source == MessageEventWatcherImpl.EVENT_SOURCE)
-                .Select(e => (SbaMessage)Serializer.DeserializeObject(e.Message, typeof(SbaMessage)));
-            SbaMessage export = messages.Single(m => m.EventId == (int)MessagesId.Export);
+            SbaMessage export = LoggedMessages().Single(m => m.EventId == (int)MessagesId.Export);
             Assert.Equal(SeverityLevel.Information, export.EventSeverityLevel);
             Assert.Equal(MessageSeverityLevel.Information, (MessageSeverityLevel)export.ApplicationSeverityLevel);
         }
