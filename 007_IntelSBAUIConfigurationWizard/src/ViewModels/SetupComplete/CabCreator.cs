@@ -116,7 +116,8 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
         /// </summary>
         /// <param name="installSbaAsPartOfThePacakge">needs to pakage SBA in the cab</param>
         /// <param name="signCab">whether the selected certificate chain is added to the cab</param>
-        public static void CreateCab(bool installSbaAsPartOfThePacakge, bool signCab)
+        /// <param name="resellerId">the reseller id the company logos page holds</param>
+        public static void CreateCab(bool installSbaAsPartOfThePacakge, bool signCab, string resellerId)
         {
             // Everything below is assembled in this temp folder, which is packed as the CAB's
             // root. The finally block removes it even when a step throws.
@@ -125,7 +126,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
             {
                 // The reseller id goes in first. Any failure there is rethrown as SBAException
                 // before other folders are made.
-                CreateFileForResellerId(tempPath);
+                CreateFileForResellerId(tempPath, resellerId);
                 Directory.CreateDirectory(tempPath + Path.DirectorySeparatorChar + "Install");
 
                 if (signCab)
@@ -417,7 +418,8 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
         /// Creates the reseller id file
         /// </summary>
         /// <param name="tempPath">the local CAB files path</param>
-        private static void CreateFileForResellerId(string tempPath)
+        /// <param name="resellerId">the reseller id the company logos page holds</param>
+        private static void CreateFileForResellerId(string tempPath, string resellerId)
         {
             try
             {
@@ -435,7 +437,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
                 }
                 else
                 {
-                    CreateResellerIdFromWmi(resellerIdFilePath);
+                    CreateResellerIdFromWmi(resellerIdFilePath, resellerId);
                 }
             }
             catch (Exception exception)
@@ -446,9 +448,9 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
             }
         }
 
-        private static void CreateResellerIdFromWmi(string destPath)
+        private static void CreateResellerIdFromWmi(string destPath, string resellerCode)
         {
-            var resellerCode = CompanyLogoViewModel.GetResellerId();
+            // The page starts from the id WMI gives and holds what the user typed over it.
             // AppendAllText creates the file when absent. Because the folder is fresh, the file
             // holds only this code.
             File.AppendAllText(destPath, resellerCode);

@@ -53,7 +53,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
             }
 
             bool sign = SelectedCertData != null;
-            e.Cancel = !Run(Resources_Wizard.ScaleInstaller_PackageCreation_Failed, () => CabCreator.CreateCab(InstallSbaAsPartOfThePacakge, sign));
+            e.Cancel = !Run(Resources_Wizard.ScaleInstaller_PackageCreation_Failed, () => CabCreator.CreateCab(InstallSbaAsPartOfThePacakge, sign, ResellerId));
             if (e.Cancel)
             {
                 return;
