@@ -178,7 +178,7 @@ namespace Intel.SBA.Notifications
 
 
             // https://msdn.microsoft.com/en-us/library/windows/desktop/aa365600(v=vs.85).aspx
-            // Grant the local users group read and write and createpipe, no need for control and owner access.
+            // Grant the local users group read and write; no need for createpipe, control and owner access.
             // currently the pipe connections is established between admin from store and the user processes, hence the above access added
             var accessRule = new PipeAccessRule(everyoneSid,
                                                         PipeAccessRights.ReadData | PipeAccessRights.WriteData |
@@ -186,7 +186,6 @@ namespace Intel.SBA.Notifications
                                                         PipeAccessRights.WriteAttributes |
                                                         PipeAccessRights.ReadExtendedAttributes |
                                                         PipeAccessRights.WriteExtendedAttributes |
-                                                        PipeAccessRights.CreateNewInstance |
                                                         PipeAccessRights.ReadPermissions, AccessControlType.Allow);
 
             var security = new PipeSecurity();
@@ -194,8 +193,9 @@ namespace Intel.SBA.Notifications
 
 
             // A new server instance is created for every message and disposed after one client.
-            // The settings are up to 10 instances, message mode, and 1024-byte buffers.
-            using (var pipeIn = new NamedPipeServerStream(pipeName + sid, PipeDirection.InOut, 10, PipeTransmissionMode.Message, PipeOptions.None, 1024, 1024, security))
+            // The settings are one instance, message mode, and 1024-byte buffers. With one instance
+            // the pipe must be new, so an instance another user opened first is refused, not joined.
+            using (var pipeIn = new NamedPipeServerStream(pipeName + sid, PipeDirection.InOut, 1, PipeTransmissionMode.Message, PipeOptions.None, 1024, 1024, security))
             {
                 SbaLogger.Instance.Verbose("Toast is all set up and waiting for a connection...");
                 // This waits with no timeout, so the main thread idles here between messages.
