@@ -174,6 +174,7 @@ namespace Intel.SBA.Notifications
             var pipeName = pipes.TOAST_PIPE_NAME;
             var myIdentity = WindowsIdentity.GetCurrent();
             var sid = myIdentity.User;
+            myIdentity.Dispose();
             var everyoneSid = new SecurityIdentifier("S-1-5-32-545");
 
 

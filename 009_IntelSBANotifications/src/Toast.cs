@@ -109,7 +109,11 @@ namespace Intel.SBA.Notifications
 
                         pipes.SendNamedPipe(pipes.CAROUSEL_PIPE_NAME, args);
                     }
-                    // else {there is already a window being displayed }
+                    else
+                    {
+                        // there is already a window being displayed
+                        mutex.Close();
+                    }
                 }
                 // else click does nothing
             }
