@@ -27,8 +27,8 @@ namespace Intel.SBA.UsbBlocker.UI.View
             {
                 var handle = new WindowInteropHelper(this).Handle;
                 // The primary screen's working area keeps the pop-up clear of the taskbar.
-                Top = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Bottom - (Height + WindowNum * 30);
-                Left = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Right - (Width + WindowNum * 30);
+                Top = SystemParameters.WorkArea.Bottom - (Height + WindowNum * 30);
+                Left = SystemParameters.WorkArea.Right - (Width + WindowNum * 30);
                 WindowState = WindowState.Normal;
                 Focus();
             };
@@ -38,8 +38,8 @@ namespace Intel.SBA.UsbBlocker.UI.View
         {
             // The position follows the details view's size; the extra 47 pixels in height allows
             // for the part of the window above that view.
-            Top = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Bottom - (DetailsView.Height + 47 + WindowNum * 30);
-            Left = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Right - (DetailsView.Width + WindowNum * 30);
+            Top = SystemParameters.WorkArea.Bottom - (DetailsView.Height + 47 + WindowNum * 30);
+            Left = SystemParameters.WorkArea.Right - (DetailsView.Width + WindowNum * 30);
         }
 
         void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
