@@ -196,14 +196,14 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Shell
             {
                 return new RelayCommand(param =>
                 {
-                    NavigationItems[CurrentIndex].ItemSelected = false;
                     if (CurrentIndex < NavigationItems.Count)
                     {
                         // Validate runs before IsFeatureValidated is read. A page that fails
-                        // validation leaves CurrentIndex unchanged.
+                        // validation leaves CurrentIndex unchanged and stays selected.
                         NavigationItems[CurrentIndex].ViewModel.Validate();
                         if (NavigationItems[CurrentIndex].ViewModel.IsFeatureValidated)
                         {
+                            NavigationItems[CurrentIndex].ItemSelected = false;
                             CurrentIndex++;
                             // Moving past the last page, whose button reads Finish, shuts the
                             // application down instead of navigating.
