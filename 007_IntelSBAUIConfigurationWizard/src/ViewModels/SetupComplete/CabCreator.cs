@@ -601,7 +601,11 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
                 if (!NativeMethods.UpdateResource(hResource, 10 /* RT_RCDATA */, IidInstallCab, 0,
                     lpResLock, (uint)ba.Length))
                 {
-                    throw new SBAException(String.Format(Resources_Wizard.CabCreator_PackCabAsResource_Error_embedding_the_cab_in_final_setup_UpdateResource ,Marshal.GetLastWin32Error()));
+                    // Passing true discards the update, which releases the handle and the file;
+                    // the error is read first, as that call sets its own.
+                    int error = Marshal.GetLastWin32Error();
+                    NativeMethods.EndUpdateResource(hResource, true);
+                    throw new SBAException(String.Format(Resources_Wizard.CabCreator_PackCabAsResource_Error_embedding_the_cab_in_final_setup_UpdateResource ,error));
                 }
 
                 // Icon updates use the same update handle, so they must come before
