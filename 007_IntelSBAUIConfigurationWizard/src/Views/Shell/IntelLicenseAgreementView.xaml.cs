@@ -34,9 +34,9 @@ namespace Intel.SBA.UI.ConfigurationWizard.Views.Shell
             if (titleWidth.Width > widthLimit)
             {
                 // Adds exactly the shortfall, e.g. title 420 against limit 380 widens the window
-                // by 40.
+                // by 40 device pixels, which is 40 / DpiHelper.DpiX in the window's own units.
                 double oversize = Math.Abs(titleWidth.Width - widthLimit);
-                Width += oversize;
+                Width += oversize / DpiHelper.DpiX;
             }
         }
 
