@@ -99,11 +99,16 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CompanyLogo
             string returnValue = string.Empty;
             try
             {
-                 ManagementObjectSearcher moSearcher = new ManagementObjectSearcher(@"\ROOT\Intel_SBA_Info", "SELECT * FROM SBA_ResellerId");
-                ManagementObjectCollection resellerId = moSearcher.Get();
-                 foreach (ManagementObject mo in resellerId)
+                using (ManagementObjectSearcher moSearcher = new ManagementObjectSearcher(@"\ROOT\Intel_SBA_Info", "SELECT * FROM SBA_ResellerId"))
                 {
-                    returnValue = mo["id"].ToString();
+                    using (ManagementObjectCollection resellerId = moSearcher.Get())
+                    {
+                        foreach (ManagementObject mo in resellerId)
+                        {
+                            returnValue = mo["id"].ToString();
+                            mo.Dispose();
+                        }
+                    }
                 }
              }
             catch (ManagementException mex)
@@ -528,12 +533,16 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CompanyLogo
                 {
                     if (ResellerUiSettingsData.OemLogo != null)
                     {
+                        // An oversized OEM logo leaves its slot on the default; the reseller logo
+                        // below still loads.
                         if(!ValidationUtils.ValidateMaxImageSize(ResellerUiSettingsData.OemLogo.UriSource))
                         {
                             MessageBoxView.WizardWarn(Intel.SBA.Common.UI.Properties.Resources.Image_size_too_big);
-                            return;
                         }
-                        Logo1 = ResellerUiSettingsData.OemLogo;
+                        else
+                        {
+                            Logo1 = ResellerUiSettingsData.OemLogo;
+                        }
                     }
                     if (ResellerUiSettingsData.ResellerLogo != null)
                     {
