@@ -225,8 +225,8 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
         internal static void ChangeProductIconInProgramAndFeatures(List<string> regVals)
         {
             // Only a configured icon is recorded in regVals; the default icon is written to the
-            // registry but never exported.
-            if (UiSettingsData.DesktopIconOriginalString != null)
+            // registry but never exported. A blank icon string counts as none, as elsewhere.
+            if (!string.IsNullOrWhiteSpace(UiSettingsData.DesktopIconOriginalString))
             {
                 RegistryInterface.ChangeUninstallRegistry("DisplayIcon", UiSettingsData.DesktopIconOriginalString);
                 regVals.Add("\"DisplayIcon\"=\"" + UiSettingsData.DesktopIconOriginalString + "\"");
