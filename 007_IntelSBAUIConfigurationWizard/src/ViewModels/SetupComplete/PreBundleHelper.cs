@@ -213,6 +213,11 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 			catch (IOException e)
 			{
 				SbaLogger.Instance.Error(e.Message);
+				// A partly written file is removed, so a later call does not take it as extracted.
+				if (File.Exists(path))
+				{
+					File.Delete(path);
+				}
 			}
 		}
 
