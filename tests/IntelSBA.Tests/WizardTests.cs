@@ -146,24 +146,51 @@ namespace IntelSBA.Tests
             Assert.Equal(1, BitConverter.ToUInt16(group, 18));
             Assert.Equal(group.Skip(6).Take(14), group.Skip(6 + 14 * 9).Take(14));
 
+            // More than ten images: an entry for each, the last naming icon 12.
+            File.WriteAllBytes(ico, Icon(16, 32, 12));
+            icon = new IconFile();
+            icon.Load(ico);
+            group = icon.GetIconGroupData();
+            Assert.Equal(6 + 14 * 12, group.Length);
+            Assert.Equal(12, BitConverter.ToUInt16(group, 4));
+            Assert.Equal(12, BitConverter.ToUInt16(group, 6 + 14 * 11 + 12));
+
+            // A 256 px image stored as PNG (its signature and header chunks): planes and bit count from its entry.
+            byte[] png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 0x0D, 0x49, 0x48, 0x44, 0x52, 0, 0, 1, 0, 0, 0, 1, 0, 8, 6, 0, 0, 0,
+                0x5C, 0x72, 0xA8, 0x66, 0, 0, 0, 0, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82 };
+            File.WriteAllBytes(ico, Icon(0, 32, 1, png));
+            icon = new IconFile();
+            icon.Load(ico);
+            group = icon.GetIconGroupData();
+            Assert.Equal(new[] { 1, 32 }, new[] { BitConverter.ToUInt16(group, 10), BitConverter.ToUInt16(group, 12) }.Select(v => (int)v));
+
             File.WriteAllBytes(ico, new byte[] { 0, 0, 2, 0, 1, 0 });
             Assert.Equal(Resources_Wizard.Bad_Icon_Dir_Format, Assert.Throws<Exception>(() => new IconFile().Load(ico)).Message);
         }
 
-        private static byte[] Icon(byte size, ushort bitCount)
+        private static byte[] Icon(byte size, ushort bitCount, int count = 1, byte[] image = null)
         {
-            var image = new byte[40 + size * size * 4];
-            BitConverter.GetBytes(40).CopyTo(image, 0);
-            BitConverter.GetBytes((int)size).CopyTo(image, 4);
-            BitConverter.GetBytes(size * 2).CopyTo(image, 8);
-            BitConverter.GetBytes((ushort)1).CopyTo(image, 12);
-            BitConverter.GetBytes(bitCount).CopyTo(image, 14);
-            var file = new List<byte> { 0, 0, 1, 0, 1, 0, size, size, 0, 0 };
-            file.AddRange(BitConverter.GetBytes((ushort)1));
-            file.AddRange(BitConverter.GetBytes(bitCount));
-            file.AddRange(BitConverter.GetBytes((uint)image.Length));
-            file.AddRange(BitConverter.GetBytes((uint)22));
-            file.AddRange(image);
+            if (image == null)
+            {
+                image = new byte[40 + size * size * 4];
+                BitConverter.GetBytes(40).CopyTo(image, 0);
+                BitConverter.GetBytes((int)size).CopyTo(image, 4);
+                BitConverter.GetBytes(size * 2).CopyTo(image, 8);
+                BitConverter.GetBytes((ushort)1).CopyTo(image, 12);
+                BitConverter.GetBytes(bitCount).CopyTo(image, 14);
+            }
+            var file = new List<byte> { 0, 0, 1, 0, (byte)count, 0 };
+            for (int i = 0; i < count; i++)
+            {
+                file.AddRange(new byte[] { size, size, 0, 0, 1, 0 });
+                file.AddRange(BitConverter.GetBytes(bitCount));
+                file.AddRange(BitConverter.GetBytes((uint)image.Length));
+                file.AddRange(BitConverter.GetBytes((uint)(6 + 16 * count + image.Length * i)));
+            }
+            for (int i = 0; i < count; i++)
+            {
+                file.AddRange(image);
+            }
             return file.ToArray();
         }
 

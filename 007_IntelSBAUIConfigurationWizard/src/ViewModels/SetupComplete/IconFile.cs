@@ -83,8 +83,9 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
         }
 
         /// <summary>
-        /// Read from the first bytes of each image's data. Planes and bit count for the group entry
-        /// come from here, not from the directory entry.
+        /// Read from the first bytes of each bitmap image's data. Planes and bit count for the group
+        /// entry come from here, not from the directory entry, except for a PNG-compressed image,
+        /// which has no such header.
         /// </summary>
         public struct BITMAPINFOHEADER
         {
@@ -233,8 +234,8 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 
         private int SizeOfIconGroupData()
         {
-            // Always 6 + 14 × 10 = 146 bytes, whatever the image count. Unused slots stay zero.
-            return SizeOfIcondir + (SizeOfGrpIconDirEntry * 10);
+            // 6 + 14 bytes for each image, at least ten entries (146 bytes): the padding below.
+            return SizeOfIcondir + (SizeOfGrpIconDirEntry * Math.Max(10, IconsCount));
         }
 
         public byte[] GetIconGroupData()
@@ -271,7 +272,11 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 
         private GRPICONDIRENTRY CreatGrpEntry(int i)
         {
-            var biInfo = (BITMAPINFOHEADER)this[i];
+            // A PNG image starts with its signature, 0x89 "PNG"; its directory entry gives planes
+            // and bit count.
+            var biInfo = BitConverter.ToUInt32(this[i], 0) == 0x474E5089
+                ? new BITMAPINFOHEADER { biPlanes = _iconsEntries[i].wPlanes, biBitCount = _iconsEntries[i].wBitCount }
+                : (BITMAPINFOHEADER)this[i];
 
             var grIconDirEntry = new GRPICONDIRENTRY { 
                 bWidth = _iconsEntries[i].bWidth,
