@@ -178,9 +178,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
                         _fieldData = currentSetting.DescriptionLinkText;
                         break;
                     case FieldType.CustomAppLinkUri:
-                        // Throws NullReferenceException if the app has no link URI; the caller of
-                        // FieldData gets the exception.
-                        _fieldData = currentSetting.DescriptionLinkUri.ToString();
+                        _fieldData = currentSetting.DescriptionLinkUri == null ? null : currentSetting.DescriptionLinkUri.ToString();
                         break;
 
                 }

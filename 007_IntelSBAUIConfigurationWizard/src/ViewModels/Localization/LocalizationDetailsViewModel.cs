@@ -361,10 +361,9 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
             List<ApplicationModelBase> allApplications = new List<ApplicationModelBase>();
             allApplications.AddRange(UiAllApplicationsData.CustomApps);
             allApplications.AddRange(UiCustomApplicationsData.Applications);
-            // Only UiCustomApplicationsData.Applications is passed, so a custom supplement whose
-            // guid is only in UiAllApplicationsData.CustomApps is removed and then re-added by the
-            // loop below with empty fields.
-            RemoveDeadCustomAppSupplements(UiCustomApplicationsData.Applications);
+            // Both application lists are passed together, so a custom supplement survives while its
+            // guid is in either list.
+            RemoveDeadCustomAppSupplements(allApplications);
             foreach (var app in allApplications)
             {
                 // Outside the SBA wizard every application is treated as the partner's own and
@@ -454,9 +453,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
                         }
                     case Utils.FieldType.CustomAppDescriptionLink:
                         {
-                            // DescriptionLinkUri is dereferenced without a check, so a localized
-                            // app without a link makes this throw.
-                            fieldData = app.DescriptionLinkUri.ToString();
+                            fieldData = app.DescriptionLinkUri == null ? null : app.DescriptionLinkUri.ToString();
                             break;
                         }
                     case Utils.FieldType.CustomAppDescription:
@@ -804,10 +801,9 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
             // if any enabled supplement feature is not translated to default (English) language it's count as a modification and the certificated is needed
             foreach (var supplement in _supplementsList.Where(sup => sup.IsSupplementEnabled))
             {
-                // SoftwareMonitor supplements are not in this list, so the
-                // SoftwareMonitorServiceName case below is never reached from it.
                 if (supplement.Type == FeautreType.CustomApp || supplement.Type == FeautreType.BackupRestore || 
-                    supplement.Type == FeautreType.HealthCenter || supplement.Type == FeautreType.ContactDetails)
+                    supplement.Type == FeautreType.HealthCenter || supplement.Type == FeautreType.ContactDetails ||
+                    supplement.Type == FeautreType.SoftwareMonitor)
                 {
                     foreach (var feature in supplement.SupplementFieldsList)
                     {

@@ -55,9 +55,12 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
             Name = Properties.Resources_Wizard.LocalizationViewModel_LocalizationViewModel_LOCALIZATION;
             AvailableEdition = Product.All;
             _languages = new ObservableCollection<Language>();
-            // The UI culture must be one of the keys above; any other culture makes the indexer
-            // below throw KeyNotFoundException.
+            // A UI culture outside the keys above is offered under its own display name.
             var currentCultureName = System.Globalization.CultureInfo.CurrentUICulture.Name;
+            if (!CodesToFullNameLanguages.ContainsKey(currentCultureName))
+            {
+                CodesToFullNameLanguages.Add(currentCultureName, System.Globalization.CultureInfo.CurrentUICulture.DisplayName);
+            }
             var currentLanguage = CodesToFullNameLanguages[currentCultureName];
             // The system language starts checked, is marked default, and is always the first
             // entry.
