@@ -149,7 +149,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 				{
 					return;
 				}
-				var tempDirectoryNames = new List<string>();
+				var tempDirectoryNames = new List<string>(Directory.GetDirectories(rootFolder));
 
 				foreach (var tempDirectoryName in tempDirectoryNames)
 				{
@@ -197,6 +197,12 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 			{
 				using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(embeddedFileName))
 				{
+					// A name the assembly does not hold gives no stream, and no file is created.
+					if (stream == null)
+					{
+						SbaLogger.Instance.Error("Embedded resource not found: " + embeddedFileName);
+						return;
+					}
 					using (FileStream fs = File.Create(path))
 					{
 						byte[] buf = new byte[8192];

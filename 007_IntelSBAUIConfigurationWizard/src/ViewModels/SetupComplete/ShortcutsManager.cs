@@ -26,6 +26,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
         /// </summary>
         private static bool _createShortcutsExecutedSuccesffuly;
         private static string _sbaFolderPath;
+        private static bool _languageOverridden;
 
         static ShortcutsManager()
         {
@@ -214,10 +215,14 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
         private static void SetCulture(string cultureUIStr, string cultureStr)
         {
             Resources.Culture = new CultureInfo(cultureUIStr);
-            // OverrideMetadata throws if it has already been called for this type, which sends the
-            // caller to its en-US fallback.
-            FrameworkElement.LanguageProperty.OverrideMetadata(
-                typeof (FrameworkElement), new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(cultureStr)));
+            // OverrideMetadata throws if it has already been called for this type, so a retry keeps
+            // the language of the first call.
+            if (!_languageOverridden)
+            {
+                FrameworkElement.LanguageProperty.OverrideMetadata(
+                    typeof (FrameworkElement), new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(cultureStr)));
+                _languageOverridden = true;
+            }
             LocalizedMessages.Culture = new CultureInfo(cultureUIStr);
             Thread.CurrentThread.CurrentUICulture = new CultureInfo(cultureUIStr);
         }
@@ -370,7 +375,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
             var oldShortcutDirectory = GetOrigianlDirectory(startDirectoryName);
             // Keeps the folder when it is already the target name; the comparison is exact and
             // case-sensitive.
-            if ((oldShortcutDirectory.FullName != startDirectoryName + '\\' + newProductName) &&
+            if ((oldShortcutDirectory.FullName != startDirectoryName + newProductName) &&
                 oldShortcutDirectory.Exists)
             {
                 // Clears read-only first so the folder itself can be deleted.
