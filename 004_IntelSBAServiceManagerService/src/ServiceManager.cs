@@ -398,7 +398,7 @@ namespace Intel.SBA.ServiceManager.Service
                 // if we use SBALaunchDelay without 20sec delay then there is high posssibility that IEC is not installed yet.
                 string launchDelay = Path.Combine(BaseExecutablePath, "Service\\SBALaunchDelay.exe");
                 string sbaUiPath = Path.Combine(BaseExecutablePath, "UI\\IntelSmallBusinessAdvantage.exe");
-                registryKey.SetValue("IntelSBA", launchDelay + " \"" + sbaUiPath + " -minimized\"" + " 60");
+                registryKey.SetValue("IntelSBA", "\"" + launchDelay + "\" \"" + sbaUiPath + " -minimized\"" + " 60");
             }
             catch (Exception ex)
             {

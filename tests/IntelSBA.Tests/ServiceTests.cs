@@ -183,6 +183,16 @@ namespace IntelSBA.Tests
             Assert.Equal("Pet?", Service.GetRemediationQuestion());
         }
 
+        [Fact] // S2: the startup entry names its program in quotes (the install folder holds spaces)
+        public void EnrollWritesTheStartupEntryWithItsProgramQuoted()
+        {
+            StartConfigured();
+            using (RegistryKey run = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+            {
+                Assert.Matches("^\"[^\"]+SBALaunchDelay\\.exe\" \"[^\"]+IntelSmallBusinessAdvantage\\.exe -minimized\" 60$", (string)run.GetValue("IntelSBA"));
+            }
+        }
+
         [Fact] // S3
         public void UnconfigureReleasesTheFirmwareAndForgetsTheData()
         {
