@@ -634,7 +634,7 @@ namespace Intel.SBA.ServiceManager.Service
         {
             ValidateAccess(null, false, true, true);
 
-            if (!_enrollmentData.ServiceCredentials.CheckRemediationAnswer(remediationAnswer))
+            if (!IsRemediationAnswerOk(remediationAnswer))
             {
                 throw new UnauthorizedAccessException();
             }

@@ -234,6 +234,18 @@ namespace IntelSBA.Tests
             Assert.Throws<UnauthorizedAccessException>(() => Service.ValidateAccess(Secure(Password), true, true, true));
         }
 
+        [Fact] // S4: a reset counts wrong answers as the answer check does
+        public void FiveWrongRemediationAnswersLockTheResetOut()
+        {
+            StartConfigured();
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.Throws<UnauthorizedAccessException>(() => Service.ResetServicePassword(Secure("N3w-pass"), Secure("wrong")));
+            }
+            Assert.Throws<UnauthorizedAccessException>(() => Service.ResetServicePassword(Secure("N3w-pass"), Secure("Rex")));
+            Assert.True(Service.IsServicePasswordOK(Secure(Password)));
+        }
+
         [Fact] // S5 and unconfigured service
         public void AccessNeedsAConfiguredServiceAndItsPassword()
         {
