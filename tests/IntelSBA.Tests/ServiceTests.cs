@@ -313,6 +313,19 @@ namespace IntelSBA.Tests
             Assert.Equal(typeof(SbaService).Assembly.GetName().Version.ToString(), TangoCreekXmlFile.Instance.Version);
         }
 
+        [Fact] // S8: a start with the licence accepted arms the 15-day check
+        public void StartWithTheLicenceAcceptedArmsThePeriodicUpdateCheck()
+        {
+            Start();
+            bool available;
+            Service.CheckForAvailableUpdate(out available);
+            File.WriteAllText(Path.Combine(Root, "feed"), "1.0.0.0");
+            Assert.True(Service.CheckForAvailableUpdate(out available));
+            Restart();
+            // Mono's Timer keeps its period in period_ms (-1 while never armed).
+            Assert.Equal((long)TimeSpan.FromDays(15).TotalMilliseconds, Field<long>(Field<System.Threading.Timer>(Service, "_timer"), "period_ms"));
+        }
+
         [Fact] // S9
         public void ApplicationStatusAndIgnoredAlerts()
         {
