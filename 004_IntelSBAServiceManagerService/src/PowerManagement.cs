@@ -102,10 +102,10 @@ namespace Intel.SBA.ServiceManager.Service
                         TimeSpan.FromSeconds(timeToSuspend),
                         TimeSpan.FromMilliseconds(-1));
                 }
-            }
 
-            _logger.Verbose("Saved power setting AC: " + _windowsPowerManagementData.PowerSchemeSettings.SleepAfterOnAC);
-            _logger.Verbose("Saved power setting DC: " + _windowsPowerManagementData.PowerSchemeSettings.SleepAfterOnDC);
+                _logger.Verbose("Saved power setting AC: " + _windowsPowerManagementData.PowerSchemeSettings.SleepAfterOnAC);
+                _logger.Verbose("Saved power setting DC: " + _windowsPowerManagementData.PowerSchemeSettings.SleepAfterOnDC);
+            }
 
             return saved;
         }
@@ -224,8 +224,8 @@ namespace Intel.SBA.ServiceManager.Service
                         _systemRequiredThreads.Clear();
                         _deferUnattendendIdleTimer = false;
                         _threadExecutionStateThreadAutoEvent.Set();
-                        Thread.Sleep(100);
                     }
+                    Thread.Sleep(100);
                     break;
 
                 case PowerBroadcastStatus.ResumeCritical:

@@ -394,11 +394,13 @@ namespace Intel.SBA.ServiceManager.Service
         {
             try
             {
-                RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"Software\\Microsoft\Windows\CurrentVersion\Run", true);
-                // if we use SBALaunchDelay without 20sec delay then there is high posssibility that IEC is not installed yet.
-                string launchDelay = Path.Combine(BaseExecutablePath, "Service\\SBALaunchDelay.exe");
-                string sbaUiPath = Path.Combine(BaseExecutablePath, "UI\\IntelSmallBusinessAdvantage.exe");
-                registryKey.SetValue("IntelSBA", "\"" + launchDelay + "\" \"" + sbaUiPath + " -minimized\"" + " 60");
+                using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"Software\\Microsoft\Windows\CurrentVersion\Run", true))
+                {
+                    // if we use SBALaunchDelay without 20sec delay then there is high posssibility that IEC is not installed yet.
+                    string launchDelay = Path.Combine(BaseExecutablePath, "Service\\SBALaunchDelay.exe");
+                    string sbaUiPath = Path.Combine(BaseExecutablePath, "UI\\IntelSmallBusinessAdvantage.exe");
+                    registryKey.SetValue("IntelSBA", "\"" + launchDelay + "\" \"" + sbaUiPath + " -minimized\"" + " 60");
+                }
             }
             catch (Exception ex)
             {
@@ -412,8 +414,10 @@ namespace Intel.SBA.ServiceManager.Service
         {
             try
             {
-                RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"Software\\Microsoft\Windows\CurrentVersion\Run", true);
-                registryKey.DeleteValue("IntelSBA");
+                using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"Software\\Microsoft\Windows\CurrentVersion\Run", true))
+                {
+                    registryKey.DeleteValue("IntelSBA");
+                }
             }
             catch (Exception ex)
             {
@@ -1195,6 +1199,10 @@ namespace Intel.SBA.ServiceManager.Service
                             }
 
                             var updateUtils = new UpdateUtils();
+                            if (_sessionId != IntPtr.Zero)
+                            {
+                                updateUtils.Cleanup(_sessionId);
+                            }
                             result = updateUtils.InitUpdate(out _sessionId);
                             if (result == 0)
                             {
@@ -1681,6 +1689,7 @@ namespace Intel.SBA.ServiceManager.Service
                 if (key == null)
                 {
                     SbaLogger.Instance.Warning("Can't open SBA registry Software\\Intel\\Intel(R) Small Business Advantage");
+                    return;
                 }
 
                 object upgradedFromRegValue = key.GetValue("UpgradedFromVersion");
@@ -1729,11 +1738,13 @@ namespace Intel.SBA.ServiceManager.Service
         {
             try
             {
-                var key = RegistryInterface.SbaRegistryKey;
-                var deviceId = key.GetValue("SBAdeviceId").ToString();
-                if (!deviceId.IsTrimmedStringNullOrEmpty())
+                using (var key = RegistryInterface.SbaRegistryKey)
                 {
-                    return;
+                    var deviceId = key.GetValue("SBAdeviceId").ToString();
+                    if (!deviceId.IsTrimmedStringNullOrEmpty())
+                    {
+                        return;
+                    }
                 }
             }
             catch
@@ -1745,6 +1756,7 @@ namespace Intel.SBA.ServiceManager.Service
             if (rkNew != null)
             {
                 rkNew.SetValue("SBAdeviceId", Guid.NewGuid());
+                rkNew.Close();
                 return;
             }
             _logger.Error("Couldn't save DeviceId to registry");
@@ -1837,8 +1849,10 @@ namespace Intel.SBA.ServiceManager.Service
 
         private bool PassedOOBE()
         {
-            RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Setup\State");
-            return "IMAGE_STATE_COMPLETE".Equals((string)rk.GetValue("ImageState"), StringComparison.InvariantCultureIgnoreCase);
+            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Setup\State"))
+            {
+                return "IMAGE_STATE_COMPLETE".Equals((string)rk.GetValue("ImageState"), StringComparison.InvariantCultureIgnoreCase);
+            }
         }
 
         private void ScheduleNotifier()
@@ -1998,8 +2012,8 @@ namespace Intel.SBA.ServiceManager.Service
                 PowerPackage powerPackage;
                 var status = SbaFwManager.GetPowerPackage(credentials, out powerPackage);
                 var perfPackageShouldExists = PlatformFeatureManager.Instance.HasFeature(PlatformFeature.PowerPackagePerformance);
-                if (status != Status.Success || perfPackageShouldExists ?
-                    powerPackage != PowerPackage.Performance : powerPackage != PowerPackage.Standard)
+                if (status != Status.Success || (perfPackageShouldExists ?
+                    powerPackage != PowerPackage.Performance : powerPackage != PowerPackage.Standard))
                 {
                     _messages.AddMessageWithProductNameAsTitle(showMessage ? MessagesId.NoPowerPackageFound : MessagesId.NoLocalization, MessagesId.NoLocalization,
                         SeverityLevel.Ignore, SeverityLevel.Ignore);
