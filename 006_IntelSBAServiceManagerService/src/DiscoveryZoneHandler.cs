@@ -162,7 +162,9 @@ namespace Intel.SBA.ServiceManager.Service
             // a plain file class.
             key.SetValue("URL Protocol", String.Empty);
 
+            RegistryKey protocolKey = key;
             key = key.CreateSubKey("shell\\open\\command");
+            protocolKey.Close();
             if (key == null)
                 return false;
 
@@ -175,7 +177,11 @@ namespace Intel.SBA.ServiceManager.Service
             key = Registry.ClassesRoot.OpenSubKey(IntelSbaProtocolName, true);
             var defaultIcon = key.CreateSubKey("DefaultIcon");
             if(defaultIcon != null)
+            {
                 defaultIcon.SetValue(String.Empty, IntelSbaExePath);
+                defaultIcon.Close();
+            }
+            key.Close();
 
             // everything is OK, return true
             return true;
@@ -266,7 +272,7 @@ namespace Intel.SBA.ServiceManager.Service
             {
                 // CreateSubKey opens the key when it already exists, so calling this again is
                 // harmless.
-                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Intel\IEC\Detect\SBA");
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Intel\IEC\Detect\SBA").Close();
 
             }
             catch (Exception e)
@@ -281,7 +287,7 @@ namespace Intel.SBA.ServiceManager.Service
                 // The temporary marker is written first, inside its own try, so its failure does
                 // not block the main marker.
                 SetSbaTempDetectionRegistry();
-                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Intel\Intel(R) Small Business Advantage\Detect");
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Intel\Intel(R) Small Business Advantage\Detect").Close();
             }
             catch (Exception e)
             {
@@ -332,11 +338,13 @@ namespace Intel.SBA.ServiceManager.Service
                 {
                     // The key is opened writable although only read, so without write access the
                     // open throws and the result is false.
-                    RegistryKey key = RegistryInterface.SbaRegistryKeyForWrite;
-                    if (null == key) return false;
-                    // The cast throws when NoMetro is missing or not a DWORD; the catch logs it
-                    // and returns false.
-                    return ((int) key.GetValue("NoMetro")) == 1;
+                    using (RegistryKey key = RegistryInterface.SbaRegistryKeyForWrite)
+                    {
+                        if (null == key) return false;
+                        // The cast throws when NoMetro is missing or not a DWORD; the catch logs it
+                        // and returns false.
+                        return ((int) key.GetValue("NoMetro")) == 1;
+                    }
                 }
                 catch (Exception e)
                 {
