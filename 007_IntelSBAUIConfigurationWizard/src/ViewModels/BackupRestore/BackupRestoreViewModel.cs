@@ -543,11 +543,15 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.BackupRestore
                         {
                             Action<bool?> unSignedEXEsSelected = UnsignedEXESelected;
                             // Accepting is assumed to run the callback before Ask returns; the
-                            // check below reads the flag the callback sets, and declining leaves
-                            // the previous executable and icon as they were.
+                            // check below reads the flag the callback sets, cleared first so only
+                            // this answer counts, and declining leaves the previous executable
+                            // and icon, and their warning, as they were.
+                            bool warningWasVisible = IsUnsignedAppWarningVisible;
+                            IsUnsignedAppWarningVisible = false;
                             MessageBoxView.Ask(GlobalApplicationInfo.DefaultIntelProductName, Properties.Resources_Wizard.UnSignedAppSelected_YESNO, unSignedEXEsSelected, false);
                             if (!IsUnsignedAppWarningVisible)
                             {
+                                IsUnsignedAppWarningVisible = warningWasVisible;
                                 return;
                             }
                         }

@@ -162,13 +162,17 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CustomApps
                                 if (!appIsSigned)
                                 {
                                     Action<bool?> confirmAction = UnsignedEXESelected;
+                                    bool warningWasVisible = IsUnsignedAppWarningVisible;
+                                    IsUnsignedAppWarningVisible = false;
                                     MessageBoxView.Ask(GlobalApplicationInfo.DefaultIntelProductName, Properties.Resources_Wizard.UnSignedAppSelected_YESNO, confirmAction, false);
                                     // The prompt's answer reaches this method only through
-                                    // UnsignedEXESelected. The flag is read right after Ask, so a
-                                    // "yes" counts only if that callback has run by the time Ask
-                                    // returns. Otherwise the program is dropped.
+                                    // UnsignedEXESelected, on the flag cleared above. The flag is
+                                    // read right after Ask, so a "yes" counts only if that
+                                    // callback has run by the time Ask returns. Otherwise the
+                                    // program is dropped and the earlier program's warning kept.
                                     if (!IsUnsignedAppWarningVisible)
                                     {
+                                        IsUnsignedAppWarningVisible = warningWasVisible;
                                         return;
                                     }
                                 }
