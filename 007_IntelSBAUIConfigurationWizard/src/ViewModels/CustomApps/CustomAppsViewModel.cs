@@ -297,8 +297,8 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CustomApps
 
                                     // A name is compared lower-cased after
                                     // ToLowerReplaceCopyrights, with only the typed name trimmed.
-                                    // A single match is tolerated, and two matches, counted over
-                                    // known apps and list entries together, mean a duplicate.
+                                    // Any match, among known apps or list entries, means a
+                                    // duplicate.
                                     var applicationExist =
                                         applications.Count(
                                             application =>
@@ -327,7 +327,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CustomApps
                                         BackupReplacmentApp.ApplicationName.ToLowerReplaceCopyrights().Trim())
                                         applicationExist = 2;
 
-                                    if (applicationExist < 2)
+                                    if (applicationExist == 0)
                                     {
                                         var app = new ApplicationModelBase
                                             {

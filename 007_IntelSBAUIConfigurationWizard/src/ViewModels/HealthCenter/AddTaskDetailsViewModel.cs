@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Intel.SBA.Common.UI;
@@ -31,8 +32,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.HealthCenter
             Resources_Wizard.AddTaskDetailsViewModel_MissingExecutionCommandPath_Please_define_the_program_or_script_for_this_task;
 
         /// <summary>
-        /// This message is not used by AcceptCommand, which only checks for missing fields; Tasks
-        /// is available if a name comparison is wanted.
+        /// Shown by AcceptCommand when a task of Tasks already has the name.
         /// </summary>
         private String DuplicateTaskName =
             Resources_Wizard.AddTaskDetailsViewModel_DuplicateTaskName_A_task_with_this_name_is_already_defined_in_PC_Health_Center__Please_define_a_different_name_;
@@ -181,6 +181,12 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.HealthCenter
                         if (isValid && StringUtils.IsTrimmedStringNullOrEmpty(ExecutionCommandPath))
                         {
                             MessageBoxView.WizardWarn(MissingExecutionCommandPath);
+                            isValid = false;
+                        }
+                        // The caller stores the name trimmed, so it is compared trimmed.
+                        if (isValid && Tasks.Any(task => task.Name == TaskName.Trim()))
+                        {
+                            MessageBoxView.WizardWarn(DuplicateTaskName);
                             isValid = false;
                         }
                         if (isValid)
