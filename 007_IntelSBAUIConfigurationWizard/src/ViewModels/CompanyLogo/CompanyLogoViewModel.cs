@@ -405,9 +405,9 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CompanyLogo
                 return false;
             }
 
-            // Runs for every wizard type. If Logo1 is null outside the OEM wizard, reading
-            // UriSource throws. Embedded default logos pass their pack URI here.
-            if (!ValidationUtils.ValidateMaxImageSize(Logo1.UriSource))
+            // Runs for every wizard type; outside the OEM wizard a removed Logo1 stays empty.
+            // Embedded default logos pass their pack URI here.
+            if (Logo1 != null && !ValidationUtils.ValidateMaxImageSize(Logo1.UriSource))
             {
                 MessageBoxView.WizardWarn(Intel.SBA.Common.UI.Properties.Resources.Image_size_too_big);
                 return false;
