@@ -645,8 +645,8 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels
             {
                 // The path is taken from the argument after "/import". If "/import" is absent,
                 // IndexOf returns -1 and this reads Args[0]. If "/import" is the last argument,
-                // the index equals Args.Length and throws IndexOutOfRangeException.
-                var setupFilePath = e.Args[e.Args.ToList().IndexOf("/import") + 1];
+                // there is no path and false is returned.
+                var setupFilePath = e.Args.Skip(e.Args.ToList().IndexOf("/import") + 1).FirstOrDefault();
                 if (File.Exists(setupFilePath))
                 {
                     return ExtractSetupToTempFolder(setupFilePath);
