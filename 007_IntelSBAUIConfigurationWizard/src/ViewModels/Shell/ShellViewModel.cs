@@ -275,7 +275,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Shell
         /// </summary>
         public void Load()
         {
-            //--if: From AS upgrade to SAA, should not show Scale Installer and all localization views.
+            //--if: From AS upgrade to SAA, should not show the views before Scale Installer and all localization views.
             if(ImportSettingsFromOldSetup)
             {
                 // Matched on the localized display name, so the feature's Name must equal this
