@@ -260,7 +260,7 @@ namespace Intel.SBA.Common.Unsafe
                     gchChars = GCHandle.Alloc(chars, GCHandleType.Pinned);
                 }
 
-                str = Encoding.ASCII.GetChars(chars);
+                str = Encoding.GetEncoding("iso-8859-1").GetChars(chars);
                 
                 // initialize a pinned string array that will hold the SecureString chars contents
                 try

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Security;
+using System.Text;
 using System.Xml;
 using Intel.SBA.Common;
 using Intel.SBA.Common.Unsafe;
@@ -88,19 +89,24 @@ namespace IntelSBA.Tests
         [Fact]
         public void SecureStringRoundTripsThroughXml()
         {
-            var text = new StringWriter();
-            using (XmlWriter writer = XmlWriter.Create(text))
+            foreach (string password in new[] { "Passw0rd!", "P\u00e4ssw\u00f6rd!" })
             {
-                writer.WriteStartElement("p");
-                SecurityUtilsUnsafe.WriteXml(Secure("Passw0rd!"), writer);
-                writer.WriteEndElement();
-            }
-            using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
-            {
-                reader.MoveToContent();
-                reader.Read();
-                SecureString back = SecurityUtilsUnsafe.ReadXml(reader);
-                Assert.True(SecurityUtilsUnsafe.SecureStringEqual(Secure("Passw0rd!"), back));
+                var text = new StringWriter();
+                using (XmlWriter writer = XmlWriter.Create(text))
+                {
+                    writer.WriteStartElement("p");
+                    SecurityUtilsUnsafe.WriteXml(Secure(password), writer);
+                    writer.WriteEndElement();
+                }
+                // WriteXml stores one Latin1 byte per character (their ANSI form on a Western Windows)
+                Assert.Contains(Convert.ToBase64String(Encoding.GetEncoding("iso-8859-1").GetBytes(password)), text.ToString());
+                using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+                {
+                    reader.MoveToContent();
+                    reader.Read();
+                    SecureString back = SecurityUtilsUnsafe.ReadXml(reader);
+                    Assert.True(SecurityUtilsUnsafe.SecureStringEqual(Secure(password), back));
+                }
             }
         }
 
