@@ -261,15 +261,17 @@ namespace Intel.SBA.Common.Unsafe
             if (input == null || input.Length == 0)
                 return false;
 
-            SecureString spacesss = new SecureString();
-            for (int i = 0, len = input.Length; i < len; i++)
+            using (SecureString spacesss = new SecureString())
             {
-                spacesss.AppendChar(' ');
-            }
-            
-            spacesss.MakeReadOnly();
+                for (int i = 0, len = input.Length; i < len; i++)
+                {
+                    spacesss.AppendChar(' ');
+                }
+                
+                spacesss.MakeReadOnly();
 
-            return SecurityUtilsUnsafe.SecureStringEqual(input, spacesss);
+                return SecurityUtilsUnsafe.SecureStringEqual(input, spacesss);
+            }
         }
     }
 }
