@@ -26,10 +26,9 @@ namespace Intel.SBA.IsvSdk.Common
             {
                 MemoryStream stream = new MemoryStream();
                 XmlSerializer ser = new XmlSerializer(obj.GetType());
-                XmlTextWriter xmlWriter = new XmlTextWriter(stream, Encoding.UTF8);
+                XmlTextWriter xmlWriter = new XmlTextWriter(stream, new UTF8Encoding(false));
                 ser.Serialize(xmlWriter, obj);
-                // The bytes are decoded with a plain UTF8Encoding. If the writer emitted a
-                // byte-order mark, that mark stays at the start of the string.
+                // The writer emits no byte-order mark, so the string starts with the XML itself.
                 output = new UTF8Encoding().GetString(((MemoryStream) xmlWriter.BaseStream).ToArray());
             }
             catch (Exception)
