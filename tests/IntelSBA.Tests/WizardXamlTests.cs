@@ -21,7 +21,7 @@ namespace IntelSBA.Tests
     public class WizardXamlTests
     {
         private static readonly XNamespace Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
-        private static readonly string Src = Path.Combine(RepoRoot(), "007_IntelSBAUIConfigurationWizard", "src");
+        private static readonly string Src = Path.Combine(RepoRoot(), "src", "Intel.SBA.UI.ConfigurationWizard");
         private static readonly Metadata Meta = new Metadata(Path.GetDirectoryName(new Uri(typeof(WizardXamlTests).Assembly.CodeBase).LocalPath));
         private static readonly Dictionary<string, XElement> Roots = Directory
             .GetFiles(Path.Combine(Src, "Views"), "*.xaml", SearchOption.AllDirectories)
@@ -68,6 +68,7 @@ namespace IntelSBA.Tests
             Assert.Equal(new string[0], pages.Where(p => !templated.Contains(p)));
 
             var missing = Directory.GetFiles(Src, "*.cs", SearchOption.AllDirectories)
+                .Where(f => !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar)) // generated code
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), "/ValraDex;component/([^\"]+)").Cast<Match>())
                 .Select(m => m.Groups[1].Value).Where(p => !File.Exists(Path.Combine(Src, p))).ToList();
             Assert.Equal(new string[0], missing);
