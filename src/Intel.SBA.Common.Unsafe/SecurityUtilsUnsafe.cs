@@ -239,28 +239,28 @@ namespace Intel.SBA.Common.Unsafe
             if (!reader.HasValue)
                 return null;
 
-            byte[] chars = null;
-            char[] str = null;
+            byte[] passwordBytes = null;
+            char[] passwordChars = null;
             SecureString ret = null;
-            GCHandle gchChars = new GCHandle(), gchStr = new GCHandle();
+            GCHandle gchPasswordBytes = new GCHandle(), gchPasswordChars = new GCHandle();
 
             RuntimeHelpers.ExecuteCodeWithGuaranteedCleanup(delegate
             {
                 RuntimeHelpers.PrepareConstrainedRegions();
                 
-                chars = Convert.FromBase64String(reader.Value);
+                passwordBytes = Convert.FromBase64String(reader.Value);
 
-                // initialize a pinned byte array that will hold the chars of the secure string
+                // initialize a pinned byte array that will hold the bytes of the secure string
                 try
                 {
                     // Set the beginning of the constrained execution region
                 }
                 finally
                 {
-                    gchChars = GCHandle.Alloc(chars, GCHandleType.Pinned);
+                    gchPasswordBytes = GCHandle.Alloc(passwordBytes, GCHandleType.Pinned);
                 }
 
-                str = Encoding.GetEncoding("iso-8859-1").GetChars(chars);
+                passwordChars = Encoding.GetEncoding("iso-8859-1").GetChars(passwordBytes);
                 
                 // initialize a pinned string array that will hold the SecureString chars contents
                 try
@@ -269,30 +269,30 @@ namespace Intel.SBA.Common.Unsafe
                 }
                 finally
                 {
-                    gchStr = GCHandle.Alloc(str, GCHandleType.Pinned);
+                    gchPasswordChars = GCHandle.Alloc(passwordChars, GCHandleType.Pinned);
                 }
 
                 unsafe
                 {
-                    fixed (char* charStr = str)
+                    fixed (char* charStr = passwordChars)
                     {
-                        ret = new SecureString(charStr, str.Length);
+                        ret = new SecureString(charStr, passwordChars.Length);
                     }
                 }
             },
             delegate
             {
                 // Clear the buffers for security
-                if (chars != null)
-                    Array.Clear(chars, 0, chars.Length);
-                if (str != null)
-                    Array.Clear(str, 0, str.Length);
+                if (passwordBytes != null)
+                    Array.Clear(passwordBytes, 0, passwordBytes.Length);
+                if (passwordChars != null)
+                    Array.Clear(passwordChars, 0, passwordChars.Length);
 
-                if (gchChars.IsAllocated)
-                    gchChars.Free();
+                if (gchPasswordBytes.IsAllocated)
+                    gchPasswordBytes.Free();
 
-                if (gchStr.IsAllocated)
-                    gchStr.Free();
+                if (gchPasswordChars.IsAllocated)
+                    gchPasswordChars.Free();
             }, null);
 
             reader.Read();
