@@ -70,11 +70,11 @@ namespace Intel.SBA.Common.Unsafe
             return (PasswordStrengths) _passwordStrength;
         }
 
-        public static bool CheckRemediationAnswersStrength(string s1, string s2, string s3)
+        public static bool CheckRemediationAnswersStrength(string answer1, string answer2, string answer3)
         {
-            string fullS = s1 + s2 + s3;
-            int nDiversity = CalculateDiversity(fullS);
-            double nComplexity = CalculateComplexity(fullS.Length, nDiversity);
+            string allAnswers = answer1 + answer2 + answer3;
+            int nDiversity = CalculateDiversity(allAnswers);
+            double nComplexity = CalculateComplexity(allAnswers.Length, nDiversity);
             double nBreakTime = CalculateBreakTime(nComplexity);
 
             int nStrengthScale = CalculateStrengthScale(nBreakTime);
@@ -90,7 +90,7 @@ namespace Intel.SBA.Common.Unsafe
         /// </summary>
         private static int CalculateDiversity(SecureString passwordToCheck)
         {
-            int N = 0;
+            int diversity = 0;
 
             if (passwordToCheck == null)
                 return 0;
@@ -99,7 +99,7 @@ namespace Intel.SBA.Common.Unsafe
             RuntimeHelpers.ExecuteCodeWithGuaranteedCleanup(delegate
             {
                 passPtr = Marshal.SecureStringToBSTR(passwordToCheck);
-                if (passPtr == IntPtr.Zero) { N = 0; return; }
+                if (passPtr == IntPtr.Zero) { diversity = 0; return; }
 
                 bool containsNumbers = false, containsSymbols = false,
                     containsUpper = false, containsLower = false, containsSpace = false;
@@ -132,51 +132,51 @@ namespace Intel.SBA.Common.Unsafe
                     }
                 }
 
-                if (containsUpper) N += Uppercase;
-                if (containsLower) N += Lowercase;
-                if (containsSpace) N += Spaces;
-                if (containsNumbers) N += Numerals;
-                if (containsSymbols) N += Symbols;
+                if (containsUpper) diversity += Uppercase;
+                if (containsLower) diversity += Lowercase;
+                if (containsSpace) diversity += Spaces;
+                if (containsNumbers) diversity += Numerals;
+                if (containsSymbols) diversity += Symbols;
             },
             delegate
             {
                 if (passPtr != IntPtr.Zero) Marshal.ZeroFreeBSTR(passPtr);
             }, null);
 
-            return N;
+            return diversity;
         }
 
         private static int CalculateDiversity(string str)
         {
-            int N = 0;
+            int diversity = 0;
 
 
             if (HasLowerLetter(str))
             {
-                N += Lowercase;
+                diversity += Lowercase;
             }
 
             if (Regex.Match(str, @"[\p{Lu}]").Success)
             {
-                N += Uppercase;
+                diversity += Uppercase;
             }
 
             if (Regex.Match(str, @"[\p{Zs}]").Success)
             {
-                N ++;
+                diversity += Spaces;
             }
 
             if (Regex.Match(str, @"[\p{Nd}\p{No}]").Success)
             {
-                N += Numerals;
+                diversity += Numerals;
             }
 
             if (Regex.Match(str, @"[\p{P}\p{S}]").Success)
             {
-                N += Symbols;
+                diversity += Symbols;
             }
 
-            return N;
+            return diversity;
         }
 
         private static bool HasLowerLetter(string str)
@@ -210,10 +210,8 @@ namespace Intel.SBA.Common.Unsafe
         /// </summary>
         private static int CalculateStrengthScale(double nBreakTime)
         {
-            int cnt = BreakTime.Length;
-
             int i = 0;
-            for (; i < cnt; i++)
+            for (; i < BreakTime.Length; i++)
             {
                 if (nBreakTime <= BreakTime[i])
                     break;
@@ -261,16 +259,16 @@ namespace Intel.SBA.Common.Unsafe
             if (input == null || input.Length == 0)
                 return false;
 
-            using (SecureString spacesss = new SecureString())
+            using (SecureString spaces = new SecureString())
             {
                 for (int i = 0, len = input.Length; i < len; i++)
                 {
-                    spacesss.AppendChar(' ');
+                    spaces.AppendChar(' ');
                 }
                 
-                spacesss.MakeReadOnly();
+                spaces.MakeReadOnly();
 
-                return SecurityUtilsUnsafe.SecureStringEqual(input, spacesss);
+                return SecurityUtilsUnsafe.SecureStringEqual(input, spaces);
             }
         }
     }
