@@ -193,7 +193,7 @@ namespace Intel.SBA.ServiceManager.Service
             {
                 // The check only looks for the top-level key, so an existing but incomplete
                 // registration is left as it is.
-                if (ProtocolHandlerRegisterd)
+                if (ProtocolHandlerRegistered)
                 {
                     return true;
                 }
@@ -305,7 +305,7 @@ namespace Intel.SBA.ServiceManager.Service
         {
             try
             {
-                if (!ProtocolHandlerRegisterd)
+                if (!ProtocolHandlerRegistered)
                     return;
 
                 RegistryKey key = Registry.ClassesRoot;
@@ -320,7 +320,7 @@ namespace Intel.SBA.ServiceManager.Service
             }
         }
 
-        public static bool ProtocolHandlerRegisterd
+        public static bool ProtocolHandlerRegistered
         {
             get
             {

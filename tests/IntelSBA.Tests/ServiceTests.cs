@@ -439,7 +439,7 @@ namespace IntelSBA.Tests
             }
             Assert.NotNull(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Intel\IEC\Detect\SBA"));
             DiscoveryZoneHandler.RemoveDZHandlers();
-            Assert.False(DiscoveryZoneHandler.ProtocolHandlerRegisterd);
+            Assert.False(DiscoveryZoneHandler.ProtocolHandlerRegistered);
         }
 
         [Fact] // S14
