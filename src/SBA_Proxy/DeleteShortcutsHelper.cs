@@ -49,7 +49,7 @@ namespace SBA_Proxy
         {
             var strPath = ProductName;
             var strAdvantage = Path.Combine(directoryPath, strPath);
-            bool folderExsits = false;
+            bool folderExists = false;
             if (IsDefaultProductName)
             {
                 // Each supported language is tried in turn, because the folder name was localized
@@ -60,7 +60,7 @@ namespace SBA_Proxy
                     strAdvantage = Path.Combine(Path.Combine(directoryPath, "Intel"), strPath);
                     if (Directory.Exists(strAdvantage))
                     {
-                        folderExsits = true;
+                        folderExists = true;
                         break;
                     }
                     // A folder may have been created with either "(R)" or the "®" sign, so both
@@ -68,13 +68,13 @@ namespace SBA_Proxy
                     strAdvantage = strAdvantage.Replace("(R)", "®");
                     if (Directory.Exists(strAdvantage))
                     {
-                        folderExsits = true;
+                        folderExists = true;
                         break;
                     }
                 }
                 // If nothing exists on disk, the current-culture name under "Intel" is returned,
                 // so the caller always gets a path even when no folder is there.
-                if (!folderExsits)
+                if (!folderExists)
                 {
                     strAdvantage = Path.Combine(Path.Combine(directoryPath, "Intel"), CommonLocalizedMessages.GetMessage(MessagesId.IntelSba).ToLowerReplaceCopyrights());
                 }
@@ -86,8 +86,7 @@ namespace SBA_Proxy
         {
             get
             {
-                var strAdvantage = GetProductFolderName(WindowsUtils.GetPublicStartDirectory());
-                return strAdvantage;
+                return GetProductFolderName(WindowsUtils.GetPublicStartDirectory());
             }
         }
 
@@ -98,7 +97,7 @@ namespace SBA_Proxy
             var originalCulture = Resources.Culture;
 
             var strPath = String.Empty;
-            bool fileExsits = false;
+            bool fileExists = false;
             var strAdvantage = ProductName;
             if (IsDefaultProductName)
             {
@@ -108,13 +107,13 @@ namespace SBA_Proxy
                     strPath = Path.Combine(directoryPath, strAdvantage + ".lnk");
                     if (File.Exists(strPath))
                     {
-                        fileExsits = true;
+                        fileExists = true;
                         break;
                     }
                     strPath = strPath.Replace("(R)", "®");
                     if (File.Exists(strPath))
                     {
-                        fileExsits = true;
+                        fileExists = true;
                         break;
                     }
                 }
@@ -130,13 +129,13 @@ namespace SBA_Proxy
                     strPath = Path.Combine(directoryPath, strBrandingSkin + ".lnk");
                     if (File.Exists(strPath))
                     {
-                        fileExsits = true;
+                        fileExists = true;
                         break;
                     }
                     strPath = strPath.Replace("(R)", "®");
                     if (File.Exists(strPath))
                     {
-                        fileExsits = true;
+                        fileExists = true;
                         break;
                     }
                 }
@@ -145,7 +144,7 @@ namespace SBA_Proxy
             // the original culture.
             Resources.Culture = originalCulture;
 
-            if (!fileExsits)
+            if (!fileExists)
             {
                 // When no shortcut exists, the name is built from the current product name; the
                 // default name uses "(R)" and a branded name uses "®" in its suffix.
