@@ -33,8 +33,8 @@ namespace Intel.SBA.IsvSdk.Common
             xmlHolder.InnerXml = Serializer.SerializeObject(request);
             // The request travels wrapped in an XmlHolder, so the service receives the version and
             // the payload as one serialized string, followed by the application name.
-            object[] ob ={ Serializer.SerializeObject(xmlHolder), applicationName };
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("RegisterApplication", ob) as string;
+            object[] methodParams ={ Serializer.SerializeObject(xmlHolder), applicationName };
+            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("RegisterApplication", methodParams) as string;
             // The service's reply is also an XmlHolder, so replies are unwrapped twice: first the
             // holder, then its InnerXml as the real result type. A null reply makes
             // DeserializeObject throw ArgumentNullException.
@@ -51,8 +51,8 @@ namespace Intel.SBA.IsvSdk.Common
         {
             // Unlike register and update, this call sends the version as a bare string and passes
             // the token as a SecureString object, not serialized.
-            object[] ob ={ currentVersion, isvToken, guid };
-            IsvFactory.InvokeIsvSdkMethod("UnregisterApplication", ob);
+            object[] methodParams ={ currentVersion, isvToken, guid };
+            IsvFactory.InvokeIsvSdkMethod("UnregisterApplication", methodParams);
         }
 
         /// <summary>
@@ -66,8 +66,8 @@ namespace Intel.SBA.IsvSdk.Common
             XmlHolder xmlHolder = new XmlHolder();
             xmlHolder.Version = currentVersion;
             xmlHolder.InnerXml = Serializer.SerializeObject(request);
-            object[] ob ={ Serializer.SerializeObject(xmlHolder), isvToken, guid };
-            IsvFactory.InvokeIsvSdkMethod("UpdateIsvRegistration", ob);
+            object[] methodParams ={ Serializer.SerializeObject(xmlHolder), isvToken, guid };
+            IsvFactory.InvokeIsvSdkMethod("UpdateIsvRegistration", methodParams);
         }
 
         /// <summary>
@@ -84,8 +84,8 @@ namespace Intel.SBA.IsvSdk.Common
         {
             // The severity enum is sent as its integer value, so the numeric values of
             // MessageSeverityLevel are part of the wire format.
-            object[] ob ={ currentVersion, isvToken, guid, eventId, (int) eventSeverityLevel, eventTitle, message };
-            IsvFactory.InvokeIsvSdkMethod("AddMessage", ob);
+            object[] methodParams ={ currentVersion, isvToken, guid, eventId, (int) eventSeverityLevel, eventTitle, message };
+            IsvFactory.InvokeIsvSdkMethod("AddMessage", methodParams);
         }
 
         /// <summary>
@@ -94,8 +94,8 @@ namespace Intel.SBA.IsvSdk.Common
         /// <returns>Applications Status</returns>
         public string GetApplicationsStatus()
         {
-            object[] ob ={ currentVersion };
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("GetApplicationsStatus", ob) as string;
+            object[] methodParams ={ currentVersion };
+            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("GetApplicationsStatus", methodParams) as string;
             XmlHolder response = Serializer.DeserializeObject(serializedResponse as string, typeof(XmlHolder)) as XmlHolder;
             return Serializer.DeserializeObject(response.InnerXml, typeof(string)) as string;
         }
@@ -107,16 +107,16 @@ namespace Intel.SBA.IsvSdk.Common
         /// <returns>Alerts serialized as string</returns>
         public string GetAlerts(string guid)
         {
-            object[] ob;
+            object[] methodParams;
             // A null guid sends only the version, asking for alerts from all applications. An
             // empty string is still sent as a guid.
             if (guid == null)
-                ob = new object[] {currentVersion};
+                methodParams = new object[] {currentVersion};
             else
             {
-                ob = new object[] {currentVersion, guid};                
+                methodParams = new object[] {currentVersion, guid};                
             }
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("GetAlerts", ob) as string;
+            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("GetAlerts", methodParams) as string;
             XmlHolder response = Serializer.DeserializeObject(serializedResponse as string, typeof(XmlHolder)) as XmlHolder;
             return Serializer.DeserializeObject(response.InnerXml, typeof(string)) as string;
         }
@@ -128,8 +128,8 @@ namespace Intel.SBA.IsvSdk.Common
         /// <returns>ISV profile</returns>
         public byte[] ExportProfile(SecureString servicePassword)
         {
-            object[] ob ={ currentVersion, servicePassword };
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("ExportProfile", ob) as string;
+            object[] methodParams ={ currentVersion, servicePassword };
+            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("ExportProfile", methodParams) as string;
             XmlHolder response = Serializer.DeserializeObject(serializedResponse as string, typeof(XmlHolder)) as XmlHolder;
             // The profile arrives as a Base64 string inside the XML. Malformed Base64 makes
             // Convert.FromBase64String throw FormatException.
@@ -147,8 +147,8 @@ namespace Intel.SBA.IsvSdk.Common
         {
             // The profile bytes and both passwords are passed as objects in this order. The order
             // of the elements in the array is the contract with the service method.
-            object[] ob ={ currentVersion, encryptionPassword, servicePassword, overridePasswordSettings, profileData };
-            IsvFactory.InvokeIsvSdkMethod("ImportProfile", ob);
+            object[] methodParams ={ currentVersion, encryptionPassword, servicePassword, overridePasswordSettings, profileData };
+            IsvFactory.InvokeIsvSdkMethod("ImportProfile", methodParams);
         }
 
         /// <summary>
@@ -159,8 +159,8 @@ namespace Intel.SBA.IsvSdk.Common
         /// <returns>Status value</returns>
         public int CheckProfile(SecureString encryptionPassword, byte[] profileData)
         {
-            object[] ob ={ currentVersion, encryptionPassword, profileData };
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("CheckProfile", ob) as string;
+            object[] methodParams ={ currentVersion, encryptionPassword, profileData };
+            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("CheckProfile", methodParams) as string;
             XmlHolder response = Serializer.DeserializeObject(serializedResponse as string, typeof(XmlHolder)) as XmlHolder;
             // If InnerXml does not hold an int, the as-cast yields null and the explicit cast
             // throws InvalidOperationException.
