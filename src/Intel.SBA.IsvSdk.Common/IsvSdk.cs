@@ -34,11 +34,11 @@ namespace Intel.SBA.IsvSdk.Common
             // The request travels wrapped in an XmlHolder, so the service receives the version and
             // the payload as one serialized string, followed by the application name.
             object[] methodParams ={ Serializer.SerializeObject(xmlHolder), applicationName };
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("RegisterApplication", methodParams) as string;
+            string serializedResponse = IsvFactory.InvokeIsvSdkMethod("RegisterApplication", methodParams) as string;
             // The service's reply is also an XmlHolder, so replies are unwrapped twice: first the
             // holder, then its InnerXml as the real result type. A null reply makes
             // DeserializeObject throw ArgumentNullException.
-            XmlHolder response = Serializer.DeserializeObject(serializedResponse as string, typeof(XmlHolder)) as XmlHolder;
+            XmlHolder response = Serializer.DeserializeObject(serializedResponse, typeof(XmlHolder)) as XmlHolder;
             return Serializer.DeserializeObject(response.InnerXml, typeof(ApplicationRegistrationInfo)) as ApplicationRegistrationInfo;
         }
 
@@ -95,8 +95,8 @@ namespace Intel.SBA.IsvSdk.Common
         public string GetApplicationsStatus()
         {
             object[] methodParams ={ currentVersion };
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("GetApplicationsStatus", methodParams) as string;
-            XmlHolder response = Serializer.DeserializeObject(serializedResponse as string, typeof(XmlHolder)) as XmlHolder;
+            string serializedResponse = IsvFactory.InvokeIsvSdkMethod("GetApplicationsStatus", methodParams) as string;
+            XmlHolder response = Serializer.DeserializeObject(serializedResponse, typeof(XmlHolder)) as XmlHolder;
             return Serializer.DeserializeObject(response.InnerXml, typeof(string)) as string;
         }
 
@@ -116,8 +116,8 @@ namespace Intel.SBA.IsvSdk.Common
             {
                 methodParams = new object[] {currentVersion, guid};                
             }
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("GetAlerts", methodParams) as string;
-            XmlHolder response = Serializer.DeserializeObject(serializedResponse as string, typeof(XmlHolder)) as XmlHolder;
+            string serializedResponse = IsvFactory.InvokeIsvSdkMethod("GetAlerts", methodParams) as string;
+            XmlHolder response = Serializer.DeserializeObject(serializedResponse, typeof(XmlHolder)) as XmlHolder;
             return Serializer.DeserializeObject(response.InnerXml, typeof(string)) as string;
         }
 
@@ -129,8 +129,8 @@ namespace Intel.SBA.IsvSdk.Common
         public byte[] ExportProfile(SecureString servicePassword)
         {
             object[] methodParams ={ currentVersion, servicePassword };
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("ExportProfile", methodParams) as string;
-            XmlHolder response = Serializer.DeserializeObject(serializedResponse as string, typeof(XmlHolder)) as XmlHolder;
+            string serializedResponse = IsvFactory.InvokeIsvSdkMethod("ExportProfile", methodParams) as string;
+            XmlHolder response = Serializer.DeserializeObject(serializedResponse, typeof(XmlHolder)) as XmlHolder;
             // The profile arrives as a Base64 string inside the XML. Malformed Base64 makes
             // Convert.FromBase64String throw FormatException.
             return Convert.FromBase64String(Serializer.DeserializeObject(response.InnerXml, typeof(string)) as string);
@@ -160,8 +160,8 @@ namespace Intel.SBA.IsvSdk.Common
         public int CheckProfile(SecureString encryptionPassword, byte[] profileData)
         {
             object[] methodParams ={ currentVersion, encryptionPassword, profileData };
-            object serializedResponse = IsvFactory.InvokeIsvSdkMethod("CheckProfile", methodParams) as string;
-            XmlHolder response = Serializer.DeserializeObject(serializedResponse as string, typeof(XmlHolder)) as XmlHolder;
+            string serializedResponse = IsvFactory.InvokeIsvSdkMethod("CheckProfile", methodParams) as string;
+            XmlHolder response = Serializer.DeserializeObject(serializedResponse, typeof(XmlHolder)) as XmlHolder;
             // If InnerXml does not hold an int, the as-cast yields null and the explicit cast
             // throws InvalidOperationException.
             return (int)(Serializer.DeserializeObject(response.InnerXml, typeof(int)) as int?);
