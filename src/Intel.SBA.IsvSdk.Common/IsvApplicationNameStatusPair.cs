@@ -6,12 +6,12 @@ namespace Intel.SBA.IsvSdk.Common
     public class IsvApplicationNameStatusPair
     {
         /// <summary>
-        /// The first argument is stored as Name even though it is called guid.
+        /// Pairs an application's name with its severity level.
         /// </summary>
-        public IsvApplicationNameStatusPair(String guid, MessageSeverityLevel value)
+        public IsvApplicationNameStatusPair(String name, MessageSeverityLevel severityLevel)
         {
-            Name = guid;
-            SeverityLevel = value;
+            Name = name;
+            SeverityLevel = severityLevel;
         }
 
         public IsvApplicationNameStatusPair()
