@@ -9,8 +9,7 @@ namespace Intel.SBA.IsvSdk.Common
     {
         public static Byte[] StrToByteArray(String str)
         {
-            var encoding = new UTF8Encoding();
-            return encoding.GetBytes(str);
+            return new UTF8Encoding().GetBytes(str);
         }
 
         public static String ByteArrayToStr(Byte[] encryptedKey)

@@ -38,8 +38,7 @@ namespace Intel.SBA.IsvSdk.Common
                 // value element. Keys must precede values, matching the write order.
                 var deserKey = (TKey)keySerializer.Deserialize(new StringReader(reader.ReadOuterXml()));
                 reader.MoveToContent();
-                var strItem = reader.ReadOuterXml();
-                var deserValue = (TValue)valueSerializer.Deserialize(new StringReader(strItem));
+                var deserValue = (TValue)valueSerializer.Deserialize(new StringReader(reader.ReadOuterXml()));
                 reader.ReadEndElement();
                 reader.MoveToContent();
                 // The indexer is used instead of Add, so a duplicate key in the XML keeps the last
