@@ -58,7 +58,6 @@ namespace Intel.SBA.IsvSdk.Common
             MemoryStream memStream = new MemoryStream(new UTF8Encoding().GetBytes(xml));
             try
             {
-                new XmlTextWriter(memStream, Encoding.UTF8);
                 XmlTextReader xmlReader = new XmlTextReader(memStream);
                 // Prohibiting DTDs and clearing the resolver stops the reader from expanding
                 // entities or fetching external resources from incoming XML.
