@@ -12,9 +12,9 @@ namespace Intel.SBA.IsvSdk.Common
             return new UTF8Encoding().GetBytes(str);
         }
 
-        public static String ByteArrayToStr(Byte[] encryptedKey)
+        public static String ByteArrayToStr(Byte[] bytes)
         {
-            return new UTF8Encoding().GetString(encryptedKey);
+            return new UTF8Encoding().GetString(bytes);
         }
 
         /// <summary>
