@@ -14,8 +14,8 @@ namespace Intel.SBA.IsvSdk.Common
         {
         }
 
-        public ServiceIsNotRunningException(string ex)
-            : base(ex)
+        public ServiceIsNotRunningException(string message)
+            : base(message)
         {
         }
 
@@ -36,8 +36,8 @@ namespace Intel.SBA.IsvSdk.Common
         {
         }
 
-        public ServerTooBusyException(string ex)
-            : base(ex)
+        public ServerTooBusyException(string message)
+            : base(message)
         {
         }
 
@@ -58,8 +58,8 @@ namespace Intel.SBA.IsvSdk.Common
         {
         }
 
-        public UnconfiguredException(string ex)
-            : base(ex)
+        public UnconfiguredException(string message)
+            : base(message)
         {
         }
 
@@ -80,8 +80,8 @@ namespace Intel.SBA.IsvSdk.Common
         {
         }
 
-        public AppDoesntExistException(string ex)
-            : base(ex)
+        public AppDoesntExistException(string message)
+            : base(message)
         {
         }
 
@@ -102,8 +102,8 @@ namespace Intel.SBA.IsvSdk.Common
         {
         }
 
-        public AppAlreadyExistsException(string ex)
-            : base(ex)
+        public AppAlreadyExistsException(string message)
+            : base(message)
         {
         }
 
@@ -128,8 +128,8 @@ namespace Intel.SBA.IsvSdk.Common
         {
         }
 
-        public UserDeclinedException(string ex)
-            : base(ex)
+        public UserDeclinedException(string message)
+            : base(message)
         {
         }
 
