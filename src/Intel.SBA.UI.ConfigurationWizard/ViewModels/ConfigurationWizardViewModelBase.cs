@@ -14,7 +14,6 @@ using Intel.SBA.SoftwareMonitor.Common;
 using Intel.SBA.Utils;
 using Microsoft.Deployment.Compression.Cab;
 using Intel.SBA.SoftwareMonitor.UI.ViewModel;
-using IntelHealthCenterData = Intel.SBA.SoftwareMonitor.UI.ViewModel.IntelSoftwareMonitorData;
 using PCHealthCenterCommon = Intel.SBA.PCHealthCenter.Common;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Interop;
@@ -263,7 +262,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels
                 if (_alreadyExistSoftwareMonitorData == null)
                 {
                     _alreadyExistSoftwareMonitorData = new SoftwareMonitorXmlData();
-                    var tempObject = IntelHealthCenterData.Load();
+                    var tempObject = IntelSoftwareMonitorData.Load();
                     if (tempObject != null)
                     {
                         _alreadyExistSoftwareMonitorData.SoftwareData.AddRange(tempObject.SoftwareData);
