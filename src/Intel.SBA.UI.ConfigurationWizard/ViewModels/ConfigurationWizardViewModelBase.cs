@@ -49,7 +49,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels
         private static SoftwareMonitorXmlData _alreadyExistSoftwareMonitorData;
         private static SoftwareMonitorXmlData _nonIntelSoftwareMonitor;
         private static SoftwareMonitorXmlData _newSoftwareMonitorData;
-        private static SoftwareMonitorOrderAndDefaultData _softwareMonitorOrderAndDefaultAndDefaultData;
+        private static SoftwareMonitorOrderAndDefaultData _softwareMonitorOrderAndDefaultData;
 
         private PCHealthCenterCommon.HealthCenterUiData _intelHealthCenterTasksUiData;
         private static PCHealthCenterCommon.HealthCenterUiData _nonIntelHealthCenterTasksUiData;
@@ -323,7 +323,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels
         {
             get
             {
-                return _softwareMonitorOrderAndDefaultAndDefaultData ?? (_softwareMonitorOrderAndDefaultAndDefaultData = SoftwareMonitorOrderAndDefaultData.Load());
+                return _softwareMonitorOrderAndDefaultData ?? (_softwareMonitorOrderAndDefaultData = SoftwareMonitorOrderAndDefaultData.Load());
             }
         }
 
