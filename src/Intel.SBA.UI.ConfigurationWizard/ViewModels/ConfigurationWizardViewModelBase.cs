@@ -64,7 +64,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels
         private static bool _isIntelAppsChanged;
         private static bool _usbRemoteUnblockSelected;
         private bool _oldAppDeleted;
-        private static bool _signCertificate;
+        private static bool _isScaleInstallerCheckToSign;
         private static bool _installSbaAsPartOfThePacakge;
         private static string _sbaSelectedInstallationFile;
         private static string _destPath;
@@ -454,8 +454,8 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels
 
         public static bool IsScaleInstallerCheckToSign
         { 
-            get { return _signCertificate; } 
-            set { _signCertificate = value; } 
+            get { return _isScaleInstallerCheckToSign; } 
+            set { _isScaleInstallerCheckToSign = value; } 
         }
 
         public static bool InstallSbaAsPartOfThePacakge
