@@ -295,16 +295,16 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Shell
             // OrderBy is stable, so features with equal SortOrder keep the order in which they
             // were imported.
             IOrderedEnumerable<FeatureViewModel> sortedAvailableFeatures = AvailableFeatures.OrderBy(feature => feature.SortOrder);
-            foreach (FeatureViewModel selectedFeatures in sortedAvailableFeatures)
+            foreach (FeatureViewModel availableFeature in sortedAvailableFeatures)
             {
                 // Every available feature gets the product, including those filtered out below.
-                selectedFeatures.CurrentProduct = CurrentProduct;
+                availableFeature.CurrentProduct = CurrentProduct;
                 // Bit test: a feature is kept only when every flag in CurrentProduct is also set
                 // in AvailableEdition. With editions 0b011, product 0b001 passes and product 0b100
                 // fails.
-                if ((selectedFeatures.AvailableEdition & CurrentProduct) == CurrentProduct)
+                if ((availableFeature.AvailableEdition & CurrentProduct) == CurrentProduct)
                 {
-                    SelectedFeatures.Add(selectedFeatures);
+                    SelectedFeatures.Add(availableFeature);
                 }
             }
 
