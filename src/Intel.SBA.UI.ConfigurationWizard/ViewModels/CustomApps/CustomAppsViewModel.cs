@@ -624,11 +624,11 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CustomApps
                         {
                             try
                             {                                
-                                BitmapImage districtIcon;
-                                var result = WindowsUtils.ShowBrowseForImageDialog(out districtIcon, true);
+                                BitmapImage browsedIcon;
+                                var result = WindowsUtils.ShowBrowseForImageDialog(out browsedIcon, true);
                                 if (result)
                                 {
-                                    ApplicationIcon = UpdateApplicationIcon(districtIcon);                                  
+                                    ApplicationIcon = UpdateApplicationIcon(browsedIcon);                                  
                                 }
                             }
                             catch (Exception e)
