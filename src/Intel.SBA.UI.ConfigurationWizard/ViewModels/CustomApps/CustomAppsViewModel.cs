@@ -299,7 +299,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CustomApps
                                     // ToLowerReplaceCopyrights, with only the typed name trimmed.
                                     // Any match, among known apps or list entries, means a
                                     // duplicate.
-                                    var applicationExist =
+                                    var sameNameCount =
                                         applications.Count(
                                             application =>
                                                 application != null &&
@@ -308,7 +308,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CustomApps
 
 
                                     // Check against newly uploaded apps
-                                    for (var i = 0; i < _taskList.Count && applicationExist < 2; i++)
+                                    for (var i = 0; i < _taskList.Count && sameNameCount < 2; i++)
                                     {
                                         var newAppExists = _taskList[i] != null &&
                                                            _taskList[i].Application.ApplicationName.ToLowerReplaceCopyrights
@@ -316,18 +316,18 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CustomApps
                                                            ApplicationName.ToLowerReplaceCopyrights().Trim();
                                         if (newAppExists)
                                         {
-                                            applicationExist++;
+                                            sameNameCount++;
                                         }
                                     }
 
                                     // A name equal to the backup replacement app's name is always
                                     // a duplicate, whatever the count.
-                                    if (applicationExist < 2 && BackupReplacmentApp != null &&
+                                    if (sameNameCount < 2 && BackupReplacmentApp != null &&
                                         ApplicationName.ToLowerReplaceCopyrights().Trim() ==
                                         BackupReplacmentApp.ApplicationName.ToLowerReplaceCopyrights().Trim())
-                                        applicationExist = 2;
+                                        sameNameCount = 2;
 
-                                    if (applicationExist == 0)
+                                    if (sameNameCount == 0)
                                     {
                                         var app = new ApplicationModelBase
                                             {
