@@ -34,7 +34,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Apps
         /// <summary>
         /// The image of the app shown in the help window
         /// </summary>
-        private BitmapImage _bitmapImage;
+        private BitmapImage _appImageSource;
 
         /// <summary>
         /// The Assoicted Task
@@ -138,10 +138,10 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Apps
         /// </summary>
         public BitmapImage AppImageSource
         {
-            get { return _bitmapImage; }
+            get { return _appImageSource; }
             set
             {
-                _bitmapImage = value;
+                _appImageSource = value;
 
                 NotifyPropertyChanged("AppImageSource");
             }
