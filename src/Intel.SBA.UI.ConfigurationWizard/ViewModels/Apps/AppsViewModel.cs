@@ -271,11 +271,11 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Apps
             try
             {
                 // Combain the install and the display list
-                List<TaskItemViewModel> tempList = new List<TaskItemViewModel>();
+                List<TaskItemViewModel> listedApps = new List<TaskItemViewModel>();
                 // Install entries come before display entries, and the loop further down works
                 // through them in that order.
-                tempList.AddRange(this.TaskListInstall);
-                tempList.AddRange(this.TaskListDisplay);
+                listedApps.AddRange(this.TaskListInstall);
+                listedApps.AddRange(this.TaskListDisplay);
 
                 bool isExpandAppsAvailable = true;
 
@@ -313,9 +313,9 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Apps
 
                 // This is computed from the two lists of this screen. If neither list contains the
                 // remote USB unblock Guid, the result is false.
-                UsbRemoteUnblockSelected = tempList.Any(app => app.Guid == GlobalApplicationInfo.RemoteUsbUnblockGuid && app.IsSelected);
+                UsbRemoteUnblockSelected = listedApps.Any(app => app.Guid == GlobalApplicationInfo.RemoteUsbUnblockGuid && app.IsSelected);
 
-                foreach (var app in tempList)
+                foreach (var app in listedApps)
                 {
                     if (app.IsSelected)
                     {
