@@ -319,14 +319,14 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.HealthCenter
                 if (!isPriotirized)
                 {
                     // Add non-prioritized items - by default not recommended, check for core task or oem task and if can be deleted
-                    var deleteTask = false;
+                    var canDelete = false;
                     if ((NewHealthCenterUiData.HealthCenterTasks != null) && (NewHealthCenterUiData.HealthCenterTasks.Any(taskData => taskData.Guid == task.Guid)))
                     {
-                        deleteTask = true;// Check if Task to be deleted
+                        canDelete = true;// Check if Task to be deleted
                     }
                     if ((ConfigurationWizardViewModelBase.NonIntelHealthCenterTasksUiData.HealthCenterTasks != null) && (ConfigurationWizardViewModelBase.NonIntelHealthCenterTasksUiData.HealthCenterTasks.Any(taskData => taskData.Guid == task.Guid)))
                     {
-                        deleteTask = true;// Check if Task to be deleted
+                        canDelete = true;// Check if Task to be deleted
                     }
 
                     if (!_taskList.Any(tmpTask => tmpTask != null && tmpTask.HealthCenterItem.Guid == task.Guid))
@@ -334,7 +334,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.HealthCenter
                         var taskViewModel = new TaskItemViewModel
                         {
                             IsSelected = false,
-                            CanDelete = deleteTask,
+                            CanDelete = canDelete,
                             Name = task.Name,
                             HealthCenterItem = task,
                             Position = position++,
