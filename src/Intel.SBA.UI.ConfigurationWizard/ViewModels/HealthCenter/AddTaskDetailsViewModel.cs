@@ -15,9 +15,9 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.HealthCenter
     {
         /// <summary>
         /// Static, so the chosen interval is shared by every instance and carries over into the
-        /// next Add Task dialog. True means weekly, despite the field name.
+        /// next Add Task dialog.
         /// </summary>
-        private static bool _runIntervalIsDaily;
+        private static bool _runIntervalIsWeekly;
         private string _taskName;
         private string _executionCommandPath;
         private string _executionCommandArguments;
@@ -69,11 +69,11 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.HealthCenter
         {
             get
             {
-                return !_runIntervalIsDaily;
+                return !_runIntervalIsWeekly;
             }
             set
             {
-                _runIntervalIsDaily = !value;
+                _runIntervalIsWeekly = !value;
                 NotifyPropertyChanged(() => IsWeekly);
                 NotifyPropertyChanged(() => IsDaily);
             }
@@ -83,11 +83,11 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.HealthCenter
         {
             get
             {
-                return _runIntervalIsDaily;
+                return _runIntervalIsWeekly;
             }
             set
             {
-                _runIntervalIsDaily = value;
+                _runIntervalIsWeekly = value;
                 NotifyPropertyChanged(() => IsDaily);
                 NotifyPropertyChanged(() => IsWeekly);
             }
