@@ -62,7 +62,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.BackupRestore
         /// <summary>
         /// Set only once the user confirms adding a new replacement app on this page.
         /// </summary>
-        private bool _currBackupReplacmentApp;
+        private bool _backupReplacmentAppAdded;
         private bool _isUnsignedAppWarningVisible;
         private Uri _link;
 
@@ -702,7 +702,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.BackupRestore
 
                                     #endregion
 
-                                    _currBackupReplacmentApp = true;
+                                    _backupReplacmentAppAdded = true;
                                 }
                             };
                             MessageBoxView.WizardConfirm(message, addingApplication);
@@ -809,7 +809,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.BackupRestore
                             e.Cancel = true;
                         }
                     }
-                    if (_currBackupReplacmentApp)
+                    if (_backupReplacmentAppAdded)
                     {
                         BackupReplacmentAppChanged = true;
                     }
