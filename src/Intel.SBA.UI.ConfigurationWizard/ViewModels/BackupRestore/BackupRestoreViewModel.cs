@@ -445,8 +445,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.BackupRestore
             // next to the current icon.
             if (ApplicationIcon == null)
             {
-                TimeSpan span = DateTime.UtcNow - new DateTime(2000, 1, 1);
-                double currTime = span.TotalSeconds;
+                double currTime = (DateTime.UtcNow - new DateTime(2000, 1, 1)).TotalSeconds;
                 return
                     SetupCompleteViewModel.CopyFileAndChangeName(applicationIcon.UriSource.LocalPath,
                         GlobalApplicationInfo.ApplicationDataPath,
