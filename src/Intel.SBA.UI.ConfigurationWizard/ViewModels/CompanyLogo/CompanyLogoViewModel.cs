@@ -390,13 +390,13 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CompanyLogo
 
         private void CompanyLogoViewModelValidation(object sender, CancelEventArgs e)
         {
-            e.Cancel = !ValidateProductName();
+            e.Cancel = !ValidateLogosAndResellerId();
         }
 
         /// <summary>
         /// validates the chosen logos and the reseller id
         /// </summary>
-        private bool ValidateProductName()
+        private bool ValidateLogosAndResellerId()
         {
 
             if (IsOemWizard && Logo1 == null)
