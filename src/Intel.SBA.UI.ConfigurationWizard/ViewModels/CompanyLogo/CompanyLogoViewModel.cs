@@ -573,7 +573,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CompanyLogo
             /// Shared empty image used only as a marker: reference equality with it means the slot
             /// is still on the default.
             /// </summary>
-            private static readonly BitmapImage DEF = new BitmapImage();
+            private static readonly BitmapImage DefaultLogoMarker = new BitmapImage();
             private readonly CompanyLogoViewModel _companyLogoViewModel;
             private BitmapImage _bitmap;
 
@@ -584,7 +584,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CompanyLogo
             public DefaultLogoDifrentiator(CompanyLogoViewModel companyLogoViewModel)
             {
                 _companyLogoViewModel = companyLogoViewModel;
-                _bitmap = DEF;
+                _bitmap = DefaultLogoMarker;
             }
 
             /// <summary>
@@ -596,7 +596,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CompanyLogo
                 {
                     // The default image is rebuilt on each read, so it follows the current
                     // background theme.
-                    if (DEF.Equals(_bitmap))
+                    if (DefaultLogoMarker.Equals(_bitmap))
                     {
                         if (ConfigurationWizardViewModelBase.UiSettingsData.BackgroundColor != BackgroundColorTheme.Dark)
                         {
