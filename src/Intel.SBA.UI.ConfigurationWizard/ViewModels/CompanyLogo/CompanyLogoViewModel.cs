@@ -101,9 +101,9 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.CompanyLogo
             {
                 using (ManagementObjectSearcher moSearcher = new ManagementObjectSearcher(@"\ROOT\Intel_SBA_Info", "SELECT * FROM SBA_ResellerId"))
                 {
-                    using (ManagementObjectCollection resellerId = moSearcher.Get())
+                    using (ManagementObjectCollection resellerIdObjects = moSearcher.Get())
                     {
-                        foreach (ManagementObject mo in resellerId)
+                        foreach (ManagementObject mo in resellerIdObjects)
                         {
                             returnValue = mo["id"].ToString();
                             mo.Dispose();
