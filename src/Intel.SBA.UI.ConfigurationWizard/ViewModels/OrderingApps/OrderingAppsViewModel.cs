@@ -110,7 +110,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.OrderingApps
             _taskList = new ObservableCollection<TaskItemViewModel>();
             // Counts only the tasks actually added, keeping positions 0 to n-1 without gaps, which
             // the move methods rely on.
-            var i = 0;
+            var position = 0;
 
             // Custom apps are passed to UpdateAllApplications before listing, and only when
             // AllApplications exists.
@@ -157,13 +157,13 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.OrderingApps
                             {
                                 Name = currentApp.ApplicationName,
                                 Guid = currentApp.Guid,
-                                Position = i,
+                                Position = position,
                                 ReArrangeOrderUpCallback = ReArrangeOrderUp,
                                 ReArrangeOrderDownCallback = ReArrangeOrderDown
                             };
 
                             _taskList.Add(newTask);
-                            i++;
+                            position++;
                         }
                     }
                 }
@@ -191,13 +191,13 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.OrderingApps
                         {
                             Name = app.ApplicationName,
                             Guid = app.Guid,
-                            Position = i,
+                            Position = position,
                             ReArrangeOrderUpCallback = ReArrangeOrderUp,
                             ReArrangeOrderDownCallback = ReArrangeOrderDown
                         };
 
                         _taskList.Add(newTask);
-                        i++;
+                        position++;
                     }
                 }
             }
