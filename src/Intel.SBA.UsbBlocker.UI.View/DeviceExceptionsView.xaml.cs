@@ -39,7 +39,7 @@ namespace Intel.SBA.UsbBlocker.UI.View
                 thumb.Cursor = Cursors.Arrow;
                 // Swallowing the mouse-down on the gripper stops the user resizing the column; the
                 // arrow cursor hides the resize hint.
-                thumb.PreviewMouseDown += (sender1, mouseEventArgs) =>
+                thumb.PreviewMouseDown += (thumbSender, mouseEventArgs) =>
                                               {
                                                   if (mouseEventArgs != null)
                                                       mouseEventArgs.Handled = true;
@@ -60,15 +60,15 @@ namespace Intel.SBA.UsbBlocker.UI.View
                 return;
             }
 
-            var _destinationView = (ListView) sender;
-            var itemToRemove = e.Data.GetData(typeof (UsbDetectedDevicesViewModel)) as UsbDetectedDevicesViewModel;
+            var destinationView = (ListView) sender;
+            var draggedItem = e.Data.GetData(typeof (UsbDetectedDevicesViewModel)) as UsbDetectedDevicesViewModel;
             // The item moves from the source list to the destination only when a source was
             // recorded; both ItemsSource values must be modifiable IList collections or the cast
             // throws.
             if (_sourceView != null)
             {
-                ((System.Collections.IList)_sourceView.ItemsSource).Remove(itemToRemove);
-                ((System.Collections.IList)_destinationView.ItemsSource).Add(itemToRemove);
+                ((System.Collections.IList)_sourceView.ItemsSource).Remove(draggedItem);
+                ((System.Collections.IList)destinationView.ItemsSource).Add(draggedItem);
             }
         }
         void OnListView_MouseUp(object sender, MouseButtonEventArgs e)

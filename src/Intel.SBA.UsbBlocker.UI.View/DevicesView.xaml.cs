@@ -26,7 +26,7 @@ namespace Intel.SBA.UsbBlocker.UI.View
                 thumb.Cursor = Cursors.Arrow;
                 // Handling the preview mouse-down keeps the gripper from starting a drag, and the
                 // arrow cursor removes the resize cue.
-                thumb.PreviewMouseDown += (sender1, mouseEventArgs) =>
+                thumb.PreviewMouseDown += (thumbSender, mouseEventArgs) =>
                                               {
                                                   if (mouseEventArgs != null)
                                                       mouseEventArgs.Handled = true;
