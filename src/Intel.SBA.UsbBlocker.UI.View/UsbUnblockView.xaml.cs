@@ -4,7 +4,6 @@ using System.Linq;
 using Intel.SBA.UsbBlocker.UI;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Interop;
 
 namespace Intel.SBA.UsbBlocker.UI.View
 {
@@ -25,7 +24,6 @@ namespace Intel.SBA.UsbBlocker.UI.View
             WindowNum = windowNum;
             Loaded += (o, e) =>
             {
-                var handle = new WindowInteropHelper(this).Handle;
                 // The primary screen's working area keeps the pop-up clear of the taskbar.
                 Top = SystemParameters.WorkArea.Bottom - (Height + WindowNum * 30);
                 Left = SystemParameters.WorkArea.Right - (Width + WindowNum * 30);
