@@ -175,13 +175,13 @@ namespace Intel.SBA.Notifications
             var myIdentity = WindowsIdentity.GetCurrent();
             var sid = myIdentity.User;
             myIdentity.Dispose();
-            var everyoneSid = new SecurityIdentifier("S-1-5-32-545");
+            var usersSid = new SecurityIdentifier("S-1-5-32-545");
 
 
             // https://msdn.microsoft.com/en-us/library/windows/desktop/aa365600(v=vs.85).aspx
             // Grant the local users group read and write; no need for createpipe, control and owner access.
             // currently the pipe connections is established between admin from store and the user processes, hence the above access added
-            var accessRule = new PipeAccessRule(everyoneSid,
+            var accessRule = new PipeAccessRule(usersSid,
                                                         PipeAccessRights.ReadData | PipeAccessRights.WriteData |
                                                         PipeAccessRights.ReadAttributes |
                                                         PipeAccessRights.WriteAttributes |
@@ -245,7 +245,7 @@ namespace Intel.SBA.Notifications
         {
             // Toasts are shown only while the dashboard or the carousel process is running. Other
             // messages are logged and then dropped.
-            bool testing =
+            bool uiRunning =
                 pipes.IsProcessRunning(pipes.DASHBOARD_PROCESS) || pipes.IsProcessRunning(pipes.CAROUSEL_PROCESS);
 
             var notificationType = _notificationInfo.GetNotificationType((MessagesId)sbaMessage.EventId);
@@ -259,7 +259,7 @@ namespace Intel.SBA.Notifications
             {
                 if (sbaMessage.ApplicationName.Length > 0 && notificationType != ToastCommon.NotificationType.None)
                 {
-                    if (testing)
+                    if (uiRunning)
                     {
                         var toast = new Toast();
 

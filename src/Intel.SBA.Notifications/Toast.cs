@@ -42,8 +42,8 @@ namespace Intel.SBA.Notifications
             string launch = "";
             try
             {
-                XmlDocument x = sender.Content;
-                XmlElement toastElement = x.GetElementsByTagName("toast").FirstOrDefault() as XmlElement;
+                XmlDocument toastXml = sender.Content;
+                XmlElement toastElement = toastXml.GetElementsByTagName("toast").FirstOrDefault() as XmlElement;
                 if (toastElement != null) launch = toastElement.GetAttribute("launch");
                 SbaLogger.Instance.Verbose($"Toast Activated with parameters: '{launch}'");
             }
