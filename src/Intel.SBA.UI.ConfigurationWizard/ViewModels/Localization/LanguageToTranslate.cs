@@ -307,21 +307,21 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
         /// </summary>
         public static bool CheckForNoDuplicationOfFieldsContent(string langCode, FieldType type, string data)
         {
-            int wasFound = 0;
+            int matchCount = 0;
             foreach (LocalizationSupplementViewModel supp in LocalizationDetailsViewModel.GetSupplementList())
                 foreach (LocalizationExpanderItemViewModel expanderVm in supp.SupplementFieldsList)
                     if (expanderVm != null && expanderVm.Languages != null)
-                        foreach (LanguageToTranslate o in expanderVm.Languages)
+                        foreach (LanguageToTranslate language in expanderVm.Languages)
                         {
                             // Reading FieldData for the current UI language reloads from settings,
                             // so comparisons use the live values, not stored edits.
-                            if (!data.IsTrimmedStringNullOrEmpty() && !o.FieldData.IsNullOrEmpty() &&
-                                o.ShortCodeName == langCode && data.Equals(o.FieldData, StringComparison.InvariantCultureIgnoreCase)
+                            if (!data.IsTrimmedStringNullOrEmpty() && !language.FieldData.IsNullOrEmpty() &&
+                                language.ShortCodeName == langCode && data.Equals(language.FieldData, StringComparison.InvariantCultureIgnoreCase)
                                 && supp.Type != FeautreType.BackupRestore && expanderVm.Ftype == type)
-                                wasFound++;
+                                matchCount++;
                         }
 
-            if (wasFound > 1)
+            if (matchCount > 1)
                 return false;
             return true;
         }

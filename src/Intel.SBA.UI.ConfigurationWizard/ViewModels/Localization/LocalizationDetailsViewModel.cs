@@ -97,13 +97,11 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
             {
                 UpdateProductNameStringToLocalize();
                 UpdateEulaStringToLocalize();
-                UiSettingsData data = UiSettingsData;
-                UpdateContactDetailsStringsToLocalize(data.ContactDetails);
+                UpdateContactDetailsStringsToLocalize(UiSettingsData.ContactDetails);
             }
             else
             {
-                ResellerUiSettingsData data = ResellerUiSettingsData;
-                UpdateContactDetailsStringsToLocalize(data.ContactDetails);
+                UpdateContactDetailsStringsToLocalize(ResellerUiSettingsData.ContactDetails);
             }
             UpdatePcHealthStringsToLocalize();
             UpdateSoftwareMonitorStringsToLocalize();
@@ -265,11 +263,10 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
                                             ObservableCollection<LanguageToTranslate> previousInputLangToTranslateList)
         {
             string fieldData = String.Empty;
-            var tmpLang = lang;
 
             // Text typed in the wizard wins over the saved localized files; only an empty or
             // missing entry triggers a file load.
-            var prelocalizedLanguageField = previousInputLangToTranslateList.FirstOrDefault(l => l.ShortCodeName == tmpLang.ShortCodeName);
+            var prelocalizedLanguageField = previousInputLangToTranslateList.FirstOrDefault(l => l.ShortCodeName == lang.ShortCodeName);
             if (prelocalizedLanguageField != null && !StringUtils.IsNullOrEmpty(prelocalizedLanguageField.FieldData))
             {
                 fieldData = prelocalizedLanguageField.FieldData;
@@ -418,11 +415,11 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
             return fieldData;
         }
 
-        private static string LoadLocalizedPCHealthField(Guid SwGuid, Utils.FieldType fieldType, Language lang)
+        private static string LoadLocalizedPCHealthField(Guid taskGuid, Utils.FieldType fieldType, Language lang)
         {
             string fieldData = string.Empty;
 
-            var hc = NonIntelHealthCenterUiData.LoadLocalizedHealthCenterTasks(lang.ShortCodeName).FirstOrDefault(app => app.Guid == SwGuid);
+            var hc = NonIntelHealthCenterUiData.LoadLocalizedHealthCenterTasks(lang.ShortCodeName).FirstOrDefault(app => app.Guid == taskGuid);
             if (hc != null)
             {
                 switch (fieldType)
@@ -559,14 +556,14 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
             // Both task lists are passed together, so a health supplement survives while its guid
             // is in either list.
             RemoveDeadHealthSupplements(allHealthCenterTasks);
-            foreach (var sup in allHealthCenterTasks)
+            foreach (var task in allHealthCenterTasks)
             {
-                bool isResellerTask = !IsSbaWizard || sup.IsResellerTask;
+                bool isResellerTask = !IsSbaWizard || task.IsResellerTask;
                 List<string> fields = new List<string>
                                                   { 
                                                         Resources_Wizard.HealthCenterView_HEALTH_CENTER_TASKS
                                                   };
-                AddIfNotExist(sup.Name, FeautreType.HealthCenter, fields, sup.Guid, isResellerTask);
+                AddIfNotExist(task.Name, FeautreType.HealthCenter, fields, task.Guid, isResellerTask);
 
             }
         }
@@ -577,15 +574,15 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
             allList.AddRange(NonIntelSoftwareMonitor.SoftwareData);
             allList.AddRange(NewSoftwareMonitorData.SoftwareData);
             RemoveDeadSoftwareSupplements(allList);
-            foreach (var sup in allList)
+            foreach (var software in allList)
             {
-                bool isResellerTask = !IsSbaWizard || sup.IsResellerTask;
+                bool isResellerTask = !IsSbaWizard || software.IsResellerTask;
                 List<string> fields = new List<string>
                                                   { 
                                                         Resources_Wizard.LocalizationDetailsViewModel_UpdateSoftwareMonitorStringsToLocalize_PROCESS__SERVICE_NAME
                                                   };
 
-                AddIfNotExist(sup.ApplicationName, FeautreType.SoftwareMonitor, fields, sup.Guid, isResellerTask);
+                AddIfNotExist(software.ApplicationName, FeautreType.SoftwareMonitor, fields, software.Guid, isResellerTask);
 
             }
 

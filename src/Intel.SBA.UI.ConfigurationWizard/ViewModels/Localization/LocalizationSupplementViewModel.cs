@@ -146,7 +146,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.Localization
             Type = type;
             // Types without an entry in SupplementTypeToOrderDictionary get 50 as their order of
             // appearance.
-            NumberInOrderOfAppearance = LocalizationDetailsViewModel.SupplementTypeToOrderDictionary.ContainsKey(type) ? LocalizationDetailsViewModel.SupplementTypeToOrderDictionary[type] : NumberInOrderOfAppearance = 50;
+            NumberInOrderOfAppearance = LocalizationDetailsViewModel.SupplementTypeToOrderDictionary.ContainsKey(type) ? LocalizationDetailsViewModel.SupplementTypeToOrderDictionary[type] : 50;
             IsSupplementEnabled = isEnabled;
 
             // With null fields the item is still fully set up, only with an empty field list.
