@@ -588,18 +588,18 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
                 throw new SBAException(String.Format(Resources_Wizard.CabCreator_PackCabAsResource_Error_embedding_the_cab_in_final ,Marshal.GetLastWin32Error()));
             }
 
-            byte[] ba = File.ReadAllBytes(CabDestPath);
+            byte[] cabBytes = File.ReadAllBytes(CabDestPath);
             // The array is pinned so the garbage collector cannot move it while native code reads
             // from the raw pointer.
-            GCHandle hBa = GCHandle.Alloc(ba, GCHandleType.Pinned);
+            GCHandle pinnedCab = GCHandle.Alloc(cabBytes, GCHandleType.Pinned);
             try
             {
-                IntPtr lpResLock = hBa.AddrOfPinnedObject();
+                IntPtr lpResLock = pinnedCab.AddrOfPinnedObject();
 
                 // The CAB is stored as raw data (type 10) under id 1200, language 0 (neutral). The
                 // bootstrapper has to look it up by the same type and id.
-                if (!NativeMethods.UpdateResource(hResource, 10 /* RT_RCDATA */, IidInstallCab, 0,
-                    lpResLock, (uint)ba.Length))
+                if (!NativeMethods.UpdateResource(hResource, RtRcData, IidInstallCab, 0,
+                    lpResLock, (uint)cabBytes.Length))
                 {
                     // Passing true discards the update, which releases the handle and the file;
                     // the error is read first, as that call sets its own.
@@ -621,7 +621,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
             finally
             {
                 // The array is freed in finally so it is unpinned even when an update fails.
-                hBa.Free();
+                pinnedCab.Free();
             }
      
             //Need to sign the file now
@@ -648,14 +648,14 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
                     var iconGroupBytes = iconFile.GetIconGroupData();
                     // The group resource has id 1. Its entries name RT_ICON ids 1..n, so the loop
                     // below must write each image under the matching id 1+i.
-                    NativeMethods.UpdateResource(hResource, (uint)RtIconGroup, 1, 0, iconGroupBytes, (uint)iconGroupBytes.Length);
+                    NativeMethods.UpdateResource(hResource, RtIconGroup, 1, 0, iconGroupBytes, (uint)iconGroupBytes.Length);
 
                     int iconsFromIconfile = iconFile.IconsCount;
 
                     for (int i = 0; i < iconsFromIconfile; i++)
                     {
                         byte[] res = iconFile[i];
-                        NativeMethods.UpdateResource(hResource, (uint)RtIcon, (uint)(1 + i), 0, res, (uint)res.Length);
+                        NativeMethods.UpdateResource(hResource, RtIcon, (uint)(1 + i), 0, res, (uint)res.Length);
                     }
 
                     // Images are padded to 10 ids with copies of the first image, matching the 10
@@ -666,7 +666,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
                         for (int i = iconsFromIconfile; i < 10; i++)
                         {
                             byte[] res = iconFile[0];
-                            NativeMethods.UpdateResource(hResource, (uint)RtIcon, (uint)(1 + i), 0, res, (uint)res.Length);
+                            NativeMethods.UpdateResource(hResource, RtIcon, (uint)(1 + i), 0, res, (uint)res.Length);
                         }
                     }
                 }
