@@ -23,15 +23,15 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 
             public static explicit operator ICONDIR(byte[] buffer)
             {
-                var iCONDIR = new ICONDIR();
+                var iconDir = new ICONDIR();
                 int offset = 0;
-                iCONDIR.idReserved = BitConverter.ToUInt16(buffer, offset);
+                iconDir.idReserved = BitConverter.ToUInt16(buffer, offset);
                 offset += 2;
-                iCONDIR.idType = BitConverter.ToUInt16(buffer, offset);
+                iconDir.idType = BitConverter.ToUInt16(buffer, offset);
                 offset += 2;
-                iCONDIR.idCount = BitConverter.ToUInt16(buffer, offset);
+                iconDir.idCount = BitConverter.ToUInt16(buffer, offset);
 
-                return iCONDIR;
+                return iconDir;
             }
 
             public byte[] GetBytes()
@@ -62,23 +62,23 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 
             public static explicit operator ICONDIRENTRY(byte[] buffer)
             {
-                ICONDIRENTRY iCONDIRENTRY = new ICONDIRENTRY();
+                ICONDIRENTRY iconDirEntry = new ICONDIRENTRY();
 
-                iCONDIRENTRY.bWidth = buffer[0];
-                iCONDIRENTRY.bHeight = buffer[1];
-                iCONDIRENTRY.bColorCount = buffer[2];
-                iCONDIRENTRY.bReserved = buffer[3];
+                iconDirEntry.bWidth = buffer[0];
+                iconDirEntry.bHeight = buffer[1];
+                iconDirEntry.bColorCount = buffer[2];
+                iconDirEntry.bReserved = buffer[3];
                 int offset = 4;
 
-                iCONDIRENTRY.wPlanes = BitConverter.ToUInt16(buffer, offset);
+                iconDirEntry.wPlanes = BitConverter.ToUInt16(buffer, offset);
                 offset += 2;
-                iCONDIRENTRY.wBitCount = BitConverter.ToUInt16(buffer, offset);
+                iconDirEntry.wBitCount = BitConverter.ToUInt16(buffer, offset);
                 offset += 2;
-                iCONDIRENTRY.dwBytesInRes = BitConverter.ToUInt32(buffer, offset);
+                iconDirEntry.dwBytesInRes = BitConverter.ToUInt32(buffer, offset);
                 offset += 4;
-                iCONDIRENTRY.dwImageOffset = BitConverter.ToUInt32(buffer, offset);
+                iconDirEntry.dwImageOffset = BitConverter.ToUInt32(buffer, offset);
 
-                return iCONDIRENTRY;
+                return iconDirEntry;
             }
         }
 
@@ -105,31 +105,31 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
             {
                 int offset = 0;
 
-                var biPlanes = new BITMAPINFOHEADER();
+                var header = new BITMAPINFOHEADER();
 
-                biPlanes.biSize = BitConverter.ToUInt32(buffer, offset);
+                header.biSize = BitConverter.ToUInt32(buffer, offset);
                 offset += 4;
-                biPlanes.biWidth = BitConverter.ToInt32(buffer, offset);
+                header.biWidth = BitConverter.ToInt32(buffer, offset);
                 offset += 4;
-                biPlanes.biHeight = BitConverter.ToInt32(buffer, offset);
+                header.biHeight = BitConverter.ToInt32(buffer, offset);
                 offset += 4;
-                biPlanes.biPlanes = BitConverter.ToUInt16(buffer, offset);
+                header.biPlanes = BitConverter.ToUInt16(buffer, offset);
                 offset += 2;
-                biPlanes.biBitCount = BitConverter.ToUInt16(buffer, offset);
+                header.biBitCount = BitConverter.ToUInt16(buffer, offset);
                 offset += 2;
-                biPlanes.biCompression = BitConverter.ToUInt32(buffer, offset);
+                header.biCompression = BitConverter.ToUInt32(buffer, offset);
                 offset += 4;
-                biPlanes.biSizeImage = BitConverter.ToUInt32(buffer, offset);
+                header.biSizeImage = BitConverter.ToUInt32(buffer, offset);
                 offset += 4;
-                biPlanes.biXPelsPerMeter = BitConverter.ToInt32(buffer, offset);
+                header.biXPelsPerMeter = BitConverter.ToInt32(buffer, offset);
                 offset += 4;
-                biPlanes.biYPelsPerMeter = BitConverter.ToInt32(buffer, offset);
+                header.biYPelsPerMeter = BitConverter.ToInt32(buffer, offset);
                 offset += 4;
-                biPlanes.biClrUsed = BitConverter.ToUInt32(buffer, offset);
+                header.biClrUsed = BitConverter.ToUInt32(buffer, offset);
                 offset += 4;
-                biPlanes.biClrImportant = BitConverter.ToUInt32(buffer, offset);
+                header.biClrImportant = BitConverter.ToUInt32(buffer, offset);
 
-                return biPlanes;
+                return header;
             }
         }
 
@@ -278,7 +278,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
                 ? new BITMAPINFOHEADER { biPlanes = _iconsEntries[i].wPlanes, biBitCount = _iconsEntries[i].wBitCount }
                 : (BITMAPINFOHEADER)this[i];
 
-            var grIconDirEntry = new GRPICONDIRENTRY { 
+            return new GRPICONDIRENTRY { 
                 bWidth = _iconsEntries[i].bWidth,
                 bHeight = _iconsEntries[i].bHeight,
                 bColorCount = _iconsEntries[i].bColorCount,
@@ -288,8 +288,6 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
                 dwBytesInRes = _iconsEntries[i].dwBytesInRes,
                 nID = (ushort)(1 + i)
             };
-
-            return grIconDirEntry;
         }
     }
 }
