@@ -56,10 +56,10 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 			};
 		}
 
-		public LocalizeXml(string l, ResellerUiSettingsData xml)
+		public LocalizeXml(string lang, ResellerUiSettingsData xml)
 		{
 			Xtype = XmLtype.ResellerUiSettingsData;
-			Lang = l;
+			Lang = lang;
 			TmpResellerUiSettingsData = new ResellerUiSettingsData()
 			{
 				ContactDetails = new Common.Configuration.ContactDetails(xml.ContactDetails),
@@ -76,10 +76,10 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 			};
 		}
 
-		public LocalizeXml(string l, UiApplicationsData xml)
+		public LocalizeXml(string lang, UiApplicationsData xml)
 		{
 			Xtype = XmLtype.UiCustomApplicationsData;
-			Lang = l;
+			Lang = lang;
 			CostumAppUiSettingsData = new UiApplicationsData()
 			{
 				Certificate = xml.Certificate,
@@ -93,10 +93,10 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 				CostumAppUiSettingsData.Applications.Add(new ApplicationModelBase(app));
 		}
 
-		public LocalizeXml(string l, SoftwareMonitorXmlData xml)
+		public LocalizeXml(string lang, SoftwareMonitorXmlData xml)
 		{
 			Xtype = XmLtype.SoftwareMonitorXmlData;
-			Lang = l;
+			Lang = lang;
 			SoftwareMonitorUiSettingsData = new SoftwareMonitorXmlData()
 			{
 				Certificate = xml.Certificate,
@@ -108,10 +108,10 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 				SoftwareMonitorUiSettingsData.SoftwareData.Add(new SoftwareData(app));
 		}
 
-		public LocalizeXml(string l, HealthCenterUiData xml)
+		public LocalizeXml(string lang, HealthCenterUiData xml)
 		{
 			Xtype = XmLtype.PcHealthCenterUiData;
-			Lang = l;
+			Lang = lang;
 			PcHealthUiSettingsData = new HealthCenterUiData()
 			{
 				Certificate = xml.Certificate,
@@ -235,8 +235,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
 		{
 			// The static entry point makes an instance so the selection flags of the view model
 			// can be read.
-			var ph = new PreBundleHelper();
-			ph.InstallAllPreBundleApplications();
+			new PreBundleHelper().InstallAllPreBundleApplications();
 		}
 
 		public void InstallAllPreBundleApplications()

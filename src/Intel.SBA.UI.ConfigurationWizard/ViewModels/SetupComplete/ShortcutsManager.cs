@@ -96,7 +96,7 @@ namespace Intel.SBA.UI.ConfigurationWizard.ViewModels.SetupComplete
                         || (OriginalProductName.ToLowerReplaceCopyrights() != productName.ToLowerReplaceCopyrights()))
                     {
                         // ® becomes (R) while the name is built so the suffix is joined to one
-                        // spelling; it becomes ® again on line 102.
+                        // spelling; it becomes ® again below.
                         var newProductNameLnkName = WindowsUtils.GetPublicDesktopDirectory() + "\\" +
                                                     productName.Replace("®", "(R)");
                         // Only a name other than the stock product name gets the "powered by"
