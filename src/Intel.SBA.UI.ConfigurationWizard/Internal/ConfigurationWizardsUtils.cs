@@ -21,46 +21,46 @@ namespace Intel.SBA.UI.ConfigurationWizard.Internal
 		/// </summary>
 		public static string GetProgramFilesDirectoryThatContainsSba()
 		{
-			string sbaProgramDataFolder = null;
+			string sbaProgramFilesFolder = null;
 			string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
 			// Starts with a backslash because it is appended straight onto the Program Files path.
 			string sbaExe = @"\Intel\Intel(R) Small Business Advantage\UI\" + "IntelSmallBusinessAdvantage.exe";
-			string temp = programFiles;
+			string candidatePath = programFiles;
 
-			temp += sbaExe;
-			if (File.Exists(temp))
+			candidatePath += sbaExe;
+			if (File.Exists(candidatePath))
 			{
-				sbaProgramDataFolder = programFiles;
+				sbaProgramFilesFolder = programFiles;
 			}
 			else
 			{
 				if (programFiles.Contains(" (x86)"))
 				{
-					temp = programFiles.Replace(" (x86)", string.Empty);
-					temp += sbaExe;
-					if (File.Exists(temp))
+					candidatePath = programFiles.Replace(" (x86)", string.Empty);
+					candidatePath += sbaExe;
+					if (File.Exists(candidatePath))
 					{
-						sbaProgramDataFolder = programFiles.Replace(" (x86)", string.Empty);
+						sbaProgramFilesFolder = programFiles.Replace(" (x86)", string.Empty);
 					}
 				}
 				else
 				{
-					temp = programFiles + " (x86)";
-					temp += sbaExe;
-					if (File.Exists(temp))
+					candidatePath = programFiles + " (x86)";
+					candidatePath += sbaExe;
+					if (File.Exists(candidatePath))
 					{
-                        sbaProgramDataFolder = programFiles + " (x86)";
+                        sbaProgramFilesFolder = programFiles + " (x86)";
 					}
 				}
 			}
 
-            if(sbaProgramDataFolder == null)
+            if(sbaProgramFilesFolder == null)
             {
                 Intel.SBA.Utils.SbaLogger.Instance.Error("Couldn't find IntelSmallBusinessAdvantage.exe in Program Files Directory");
                 return string.Empty;
             }
 
-			return sbaProgramDataFolder;
+			return sbaProgramFilesFolder;
 		}
 
         /// <summary>
