@@ -42,7 +42,7 @@ namespace Intel.SBA.Utils
                         version = Environment.OSVersion.Version;
                     }
                     if (version.Major >= 10) return Version.Windows10;
-                    if (version.Major == 6) return (Version)(version.Minor >= 2 ? 8 : 6 + version.Minor);
+                    if (version.Major == 6) return version.Minor >= 2 ? Version.Windows8 : Version.WindowsVista + version.Minor;
                     return (Version)version.Major;
                 }
             }
