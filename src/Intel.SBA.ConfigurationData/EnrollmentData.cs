@@ -60,7 +60,7 @@ namespace Intel.SBA.ConfigurationData
             VproInteropData = new VproInteropData();
             ConfigureEventSent = false;
             LastKnownCulture = null;
-            OperatingSystemVersionData = new Intel.SBA.Utils.Version();
+            OperatingSystemVersionData = Intel.SBA.Utils.Version.Unknown;
         }
     }
 
