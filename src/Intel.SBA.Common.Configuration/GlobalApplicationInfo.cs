@@ -12,7 +12,7 @@ namespace Intel.SBA.Common.Configuration
     public static class GlobalApplicationInfo
     {
         private static string _applicationDataPath =
-            Path.Combine(Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Intel"), "SBA"), "Theme"), string.Empty) + Path.DirectorySeparatorChar;
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Intel", "SBA", "Theme") + Path.DirectorySeparatorChar;
 
         /// <summary>
         /// The folder of the product's data files, ending with a separator (file names are
