@@ -30,7 +30,7 @@ namespace Microsoft.Windows.Controls
             for (int i = 0; i < _channels.Length; i++)
             {
                 _channels[i] = new Slider { Minimum = 0, Maximum = 255, Width = 256, IsSnapToTickEnabled = true, TickFrequency = 1 };
-                _channels[i].ValueChanged += (o, e) =>
+                _channels[i].ValueChanged += (sender, e) =>
                 {
                     if (!_showing)
                         SelectedColor = Color.FromRgb((byte)_channels[0].Value, (byte)_channels[1].Value, (byte)_channels[2].Value);
@@ -61,13 +61,13 @@ namespace Microsoft.Windows.Controls
 
         private void ShowColor()
         {
-            Color c = SelectedColor;
+            Color color = SelectedColor;
             _showing = true;
-            _channels[0].Value = c.R;
-            _channels[1].Value = c.G;
-            _channels[2].Value = c.B;
+            _channels[0].Value = color.R;
+            _channels[1].Value = color.G;
+            _channels[2].Value = color.B;
             _showing = false;
-            _swatch.Background = new SolidColorBrush(c);
+            _swatch.Background = new SolidColorBrush(color);
         }
     }
 }
