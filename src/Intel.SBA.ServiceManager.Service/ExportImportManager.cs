@@ -74,8 +74,8 @@ namespace Intel.SBA.ServiceManager.Service
                 exportImportData.HostName = _serviceCredentials.Credentials.MySbaUser.Name;
                 exportImportData.IsManagerProfile = _serviceCredentials.Credentials.MySbaUser.IsManager;
                 exportImportData.SbaPlatform = PlatformFeatureManager.Instance.MyPlatform.ToString(); 
-                System.Version v = Assembly.GetExecutingAssembly().GetName().Version;
-                exportImportData.BuildVersion = string.Format("{0}.{1}.{2}.{3}",v.Major, v.Minor, v.Build, v.Revision);
+                System.Version version = Assembly.GetExecutingAssembly().GetName().Version;
+                exportImportData.BuildVersion = string.Format("{0}.{1}.{2}.{3}",version.Major, version.Minor, version.Build, version.Revision);
                 SbaLogger.Instance.Verbose(string.Format("Export-- SBA Platform={0} Build Version={1}", exportImportData.SbaPlatform, exportImportData.BuildVersion)); 
                 // The stored counter is bumped before the profile is written, so each export
                 // carries a higher version than the last; it only persists because
