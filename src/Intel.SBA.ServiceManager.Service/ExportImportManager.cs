@@ -366,7 +366,7 @@ namespace Intel.SBA.ServiceManager.Service
             out string expImpAppsStatus)
         {
             expImpAppsStatus = "";
-            XmlSerializableDictionary<Guid, ExpImpAppStatus> expImpAppsStatus1 =
+            XmlSerializableDictionary<Guid, ExpImpAppStatus> appsStatus =
                 new XmlSerializableDictionary<Guid, ExpImpAppStatus>();
             string sbaProfileData = Encryption.GetDecryptedData(profileData, encryptionPassword);
             IntelSignedXml intelSignedXml = LoadData(sbaProfileData);
@@ -379,23 +379,23 @@ namespace Intel.SBA.ServiceManager.Service
 
                     // IsConfigured is always true here; IsActive reflects the profile's flag,
                     // false when the feature is absent from the profile.
-                    expImpAppsStatus1.Add(exIm.Value.ApplicationId, new ExpImpAppStatus() {Name = exIm.Value.Name, IsConfigured = true, IsActive = app != null && app._isActive});
+                    appsStatus.Add(exIm.Value.ApplicationId, new ExpImpAppStatus() {Name = exIm.Value.Name, IsConfigured = true, IsActive = app != null && app._isActive});
                 }
             }
-            expImpAppsStatus = StringSerializer.SerializeObject(expImpAppsStatus1);
+            expImpAppsStatus = StringSerializer.SerializeObject(appsStatus);
         }
 
         public void GetExpImpAppsStatus(out string expImpAppsStatus)
         {
             expImpAppsStatus = "";
-            XmlSerializableDictionary<Guid, ExpImpAppStatus> expImpAppsStatus1 =
+            XmlSerializableDictionary<Guid, ExpImpAppStatus> appsStatus =
                 new XmlSerializableDictionary<Guid, ExpImpAppStatus>();
 
             foreach (var exIm in _exporterImporters)
             {
-                expImpAppsStatus1.Add(exIm.Value.ApplicationId, exIm.Value.StatusDetails);
+                appsStatus.Add(exIm.Value.ApplicationId, exIm.Value.StatusDetails);
             }
-            expImpAppsStatus = StringSerializer.SerializeObject(expImpAppsStatus1);
+            expImpAppsStatus = StringSerializer.SerializeObject(appsStatus);
         }
 
         #region Private
