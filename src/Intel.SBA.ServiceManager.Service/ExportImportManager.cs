@@ -197,7 +197,7 @@ namespace Intel.SBA.ServiceManager.Service
                 {
                     if (AppsIDs.Contains(exIm.Value.ApplicationId))
                     {
-                        SbaProfile.App app = exportImportData.Apps.Find(app1 => app1._appID == exIm.Value.ApplicationId);
+                        SbaProfile.App app = exportImportData.Apps.Find(profileApp => profileApp._appID == exIm.Value.ApplicationId);
                         if (app != null)
                         {
                             resultString = exIm.Value.CanImportData(app._appData);
@@ -250,7 +250,7 @@ namespace Intel.SBA.ServiceManager.Service
                 {
                     if (AppsIDs.Contains(exIm.Value.ApplicationId))
                     {
-                        SbaProfile.App app = exportImportData.Apps.Find(app1 => app1._appID == exIm.Value.ApplicationId);
+                        SbaProfile.App app = exportImportData.Apps.Find(profileApp => profileApp._appID == exIm.Value.ApplicationId);
                         // Skips credentials here since they were already imported above; features
                         // missing from the profile are silently skipped.
                         if (app == null || app._appID != GlobalApplicationInfo.SbaCredentialsGuid)
@@ -350,7 +350,7 @@ namespace Intel.SBA.ServiceManager.Service
 
             foreach (var exIm in _exporterImporters)
             {
-                SbaProfile.App app = exportImportData.Apps.Find(app1 => app1._appID == exIm.Value.ApplicationId);
+                SbaProfile.App app = exportImportData.Apps.Find(profileApp => profileApp._appID == exIm.Value.ApplicationId);
                 if (app != null)
                 {
                     status |= exIm.Value.CheckData(app._appData);
@@ -375,7 +375,7 @@ namespace Intel.SBA.ServiceManager.Service
             {
                 foreach (var exIm in _exporterImporters)
                 {
-                    SbaProfile.App app = exportImportData.Apps.Find(app1 => app1._appID == exIm.Value.ApplicationId);
+                    SbaProfile.App app = exportImportData.Apps.Find(profileApp => profileApp._appID == exIm.Value.ApplicationId);
 
                     // IsConfigured is always true here; IsActive reflects the profile's flag,
                     // false when the feature is absent from the profile.

@@ -756,7 +756,7 @@ namespace Intel.SBA.ServiceManager.Service
             }
             else
             {
-                var app = _applications.FirstOrDefault(app1 => app1.Value.ApplicationId == message.ApplicationId);
+                var app = _applications.FirstOrDefault(application => application.Value.ApplicationId == message.ApplicationId);
                 if (app != null)
                 {
                     app.Value.IgnoreMessage(message.ApplicationId.ToString(), message.ApplicationName, (int)message.ApplicationSeverityLevel, message.EventId, (int)message.EventSeverityLevel,
@@ -777,7 +777,7 @@ namespace Intel.SBA.ServiceManager.Service
 
         public int Repair(Guid appId, MessagesId eventid, string eventSubId)
         {
-            var app = _applications.FirstOrDefault(app1 => app1.Value.ApplicationId == appId);
+            var app = _applications.FirstOrDefault(application => application.Value.ApplicationId == appId);
             if (app != null)
             {
                 app.Value.Repair(eventid, eventSubId);
