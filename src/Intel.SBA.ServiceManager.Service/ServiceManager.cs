@@ -2108,9 +2108,7 @@ namespace Intel.SBA.ServiceManager.Service
 
         public object ExportData()
         {
-            SecData SbaSecData = new SecData();
-            SbaSecData = this._enrollmentData.ServiceCredentials.SBASecData;
-            return (SbaSecData);
+            return this._enrollmentData.ServiceCredentials.SBASecData;
         }
 
         public string ImportData(object data, SecureString key)
