@@ -356,10 +356,9 @@ namespace Intel.SBA.ServiceManager.Service
             {
                 if (SbaCcfCfg.RegisterSbaIntoCcf())
                 {
-                    var errorMessage = "SbaCcfRegistered";
                     var sbaMessage = new SbaMessage();
                     sbaMessage.Timestamp = DateTime.Now;
-                    sbaMessage.Message = errorMessage;
+                    sbaMessage.Message = "SbaCcfRegistered";
                     sbaMessage.ApplicationId = GlobalApplicationInfo.SbaUiGuid; // make sure ccf will distinguish the SBA app from the other apps in the registry
                     sbaMessage.ApplicationName = GlobalApplicationInfo.ProductName;
                     sbaMessage.EventId = (int)MessagesId.SbaCcfRegistered;
