@@ -1636,8 +1636,8 @@ namespace Intel.SBA.ServiceManager.Service
             try
             {
                 Intel.SBA.Utils.Version lastknownOSVersion = _enrollmentData.OperatingSystemVersionData;
-                bool updated = lastknownOSVersion != Intel.SBA.Utils.Version.Unknown;
-                bool osVersionUpgraded = updated &&
+                bool lastOsVersionKnown = lastknownOSVersion != Intel.SBA.Utils.Version.Unknown;
+                bool osVersionUpgraded = lastOsVersionKnown &&
                                     lastknownOSVersion < WindowsVersion.Version;
 
                 if (osVersionUpgraded)
