@@ -11,7 +11,7 @@ using Xunit;
 namespace IntelSBA.Tests
 {
     /// <summary>
-    /// The wizard's later pages (issue 10) where Mono can follow them: the files Setup complete saves
+    /// The wizard's later pages where Mono can follow them: the files Setup complete saves
     /// for the software monitor page, as the wizard and the product read them back. The pages
     /// themselves, CabCreator (its static fields read the pages' base) and ShortcutsManager derive
     /// from or read ConfigurationWizardViewModelBase, whose BitmapImage fields need WPF: not loadable here.
